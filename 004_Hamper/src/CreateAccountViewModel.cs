@@ -32,7 +32,7 @@ namespace Hamper
 				ResponseCode response = e.response;
 
 				//reporting error to user via dialogues
-				if(response == ResponseCode.EmailInvalidFormat)
+				if(response == ResponseCode.INVALID_USERNAME)
 				{
 					this.uiDelegate.ShowErrorDialogAction("Create Account Failed", "E-mail is in an invalid format. Please try again");
 				}
@@ -71,19 +71,19 @@ namespace Hamper
 				ResponseCode response = e.response;
 
 				//reporting error to user via dialogues
-				if(response == ResponseCode.CustomerFirstNameError)
+				if(response == ResponseCode.INVALID_INPUT_NAME)
 				{
 					this.uiDelegate.ShowErrorDialogAction("Create Account Failed", "Name is in an invalid format. Please try again");
 				}
-				else if(response == ResponseCode.EmailInvalidFormat)
+				else if(response == ResponseCode.INVALID_USERNAME)
 				{
 					this.uiDelegate.ShowErrorDialogAction("Create Account Failed", "E-mail is in an invalid format. Please try again");
 				}
-				else if(response == ResponseCode.PhoneNumberInvalidFormat)
+				else if(response == ResponseCode.INVALID_INPUT_PHONE_NUMBER)
 				{
 					this.uiDelegate.ShowErrorDialogAction("Create Account Failed", "Phone number is in an invalid format. Please try again");
 				}
-				else if(response == ResponseCode.PasswordInvalidFormat)
+				else if(response == ResponseCode.INVALID_INPUT_PASSWORD)
 				{
 					this.uiDelegate.ShowErrorDialogAction("Create Account Failed", "Password is in an invalid format. Please try again");
 				}
@@ -96,15 +96,15 @@ namespace Hamper
 			// ID it assigns.
 			ResponseCode response_1 = DataProvider.AddCustomer (ref customer, null);
 
-			if (response_1 == ResponseCode.CustomerAlreadyExists) 
+			if (response_1 == ResponseCode.CUSTOMER_EXISTS) 
 			{
 				this.uiDelegate.ShowErrorDialogAction("Create Account Failed", "Customer with that e-mail address already exists");
 			} 
-			else if (response_1 == ResponseCode.BackendMiscError) 
+			else if (response_1 == ResponseCode.UNKNOWN) 
 			{
 				this.uiDelegate.ShowErrorDialogAction("Create Account Failed", "Unknown Error");
 			}
-			else if (response_1 == ResponseCode.Success) 
+			else if (response_1 == ResponseCode.SUCCESS) 
 			{
 				this.uiDelegate.ShowSuccessDialogAction();
 				return true;
@@ -152,7 +152,7 @@ namespace Hamper
 			//test mode, return true immediately
 			if (!AppConfig.USE_DATAPROVIDER_BACKEND) 
 			{
-				return ResponseCode.Success;
+				return ResponseCode.SUCCESS;
 			}
 
 			return DataProvider.FetchOrders (ref customer, null);

@@ -93,7 +93,7 @@ namespace Hamper
                 // An orderID of 0 means the order was never saved, so there is nothing to fetch.
                 if ((order == null) || (order.orderID == 0))
                 {
-                    return ResponseCode.OrderDNE;
+                    return ResponseCode.ORDER_NOT_FOUND;
 				}
                 else
                 {
@@ -102,7 +102,7 @@ namespace Hamper
 				}
 			}
 		
-			return ResponseCode.Success;
+			return ResponseCode.SUCCESS;
 		}
 
         public void AddOrderToDB()
@@ -113,11 +113,11 @@ namespace Hamper
 			currentCustomerViewModel.fetchOrdersFromSource = true;
 
 			ResponseCode response = DataProvider.AddUpdateOrder(ref order, null);
-			if (response == ResponseCode.BackendArgsError) 
+			if (response == ResponseCode.SYS_DOWN) 
 			{
 				this.uiDelegate.ShowErrorDialogAction("Error", "System is currently down");
 			} 
-			else if (response == ResponseCode.BackendMiscError) 
+			else if (response == ResponseCode.UNKNOWN) 
 			{
 				this.uiDelegate.ShowErrorDialogAction("Error", "Unknown error");
 			}
@@ -136,7 +136,7 @@ namespace Hamper
 				return DataProvider.AddUpdateOrder(ref order, null);
 			}
 
-			return ResponseCode.Success;
+			return ResponseCode.SUCCESS;
 		}
 
 		public bool ApplyCouponCode(string couponCode, bool isGettingDefaultPromo)
@@ -163,17 +163,17 @@ namespace Hamper
 
 			ResponseCode response = DataProvider.ApplyPromoCode (ref order, null);
 
-			if (response == ResponseCode.PromoUsedAlready && !isGettingDefaultPromo) 
+			if (response == ResponseCode.PROMO_PREVIOUSLY_USED && !isGettingDefaultPromo) 
 			{
 				
 				this.uiDelegate.ShowErrorDialogAction("Coupon Code", "This coupon code has been previously used");
 			} 
-			else if (response == ResponseCode.PromoExpired && !isGettingDefaultPromo) 
+			else if (response == ResponseCode.EXPIRED_PROMO_CODE && !isGettingDefaultPromo) 
 			{
 
 				this.uiDelegate.ShowErrorDialogAction("Coupon Code", "This coupon code is expired");
 			} 
-			else if (response == ResponseCode.PromoDoesNotExist) 
+			else if (response == ResponseCode.INVALID_CODE) 
 			{
 				// A missing default promo is expected, so it fails silently.
 				if (!isGettingDefaultPromo) 
@@ -182,7 +182,7 @@ namespace Hamper
 				}
 			} 
 
-            else if (response == ResponseCode.Success) 
+            else if (response == ResponseCode.SUCCESS) 
             {
                 if (!isGettingDefaultPromo)
                 {

@@ -43,7 +43,7 @@ namespace Hamper
 				ResponseCode response = e.response;
 
 				//reporting error to user via dialogues
-				if(response == ResponseCode.EmailInvalidFormat)
+				if(response == ResponseCode.INVALID_USERNAME)
 				{
 					this.uiDelegate.ShowErrorDialogAction("Reset Password Error", "E-mail is in an invalid format. Please try again");
 				} 
@@ -58,15 +58,15 @@ namespace Hamper
 
 			ResponseCode response_1 = DataProvider.ResetPasswordSendCode (ref verify_customer, null);
 
-			if(response_1 == ResponseCode.CustomerNotFound)
+			if(response_1 == ResponseCode.CUSTOMER_NOT_FOUND)
 			{
 				this.uiDelegate.ShowErrorDialogAction("Account Verification", "Customer not found");
 			}
-			else if (response_1 == ResponseCode.BackendMiscError) 
+			else if (response_1 == ResponseCode.UNKNOWN) 
 			{
 				this.uiDelegate.ShowErrorDialogAction("Account Verification", "Unknown Error");
 			}
-			else if(response_1 == ResponseCode.Success)
+			else if(response_1 == ResponseCode.SUCCESS)
 			{
 				return true;
 			}
@@ -100,7 +100,7 @@ namespace Hamper
 				ResponseCode response = e.response;
 
 				//reporting error to user via dialogues
-				if(response == ResponseCode.PromoDoesNotExist)
+				if(response == ResponseCode.INVALID_CODE)
 				{
 					this.uiDelegate.ShowErrorDialogAction("Account Verification", "Code is in an invalid format. Please try again");
 				} 
@@ -120,19 +120,19 @@ namespace Hamper
 
 			ResponseCode response_1 = DataProvider.ResetPasswordVerifyCode (ref verify_customer, null);
 
-			if(response_1 == ResponseCode.CustomerNotFound)
+			if(response_1 == ResponseCode.CUSTOMER_NOT_FOUND)
 			{
 				this.uiDelegate.ShowErrorDialogAction("Account Verification", "Invalid verification code. Please try again");
 			}
-			else if(response_1 == ResponseCode.CustomerVerificationCodeExpired)
+			else if(response_1 == ResponseCode.EXPIRED_VALIDATION_CODE)
 			{
 				this.uiDelegate.ShowErrorDialogAction("Account Verification", "Code Expired. Please try again");
 			}
-			else if(response_1 == ResponseCode.CustomerVerificationCodeError)
+			else if(response_1 == ResponseCode.INVALID_VALIDATION_CODE)
 			{
 				this.uiDelegate.ShowErrorDialogAction("Account Verification", "Invalid verification code. Please try again");
 			}
-			else if(response_1 == ResponseCode.Success)
+			else if(response_1 == ResponseCode.SUCCESS)
 			{
 				return true;
 			}
@@ -167,7 +167,7 @@ namespace Hamper
 
 			ResponseCode response = DataProvider.ResetCustomerPassword (ref verify_customer, null);
 
-			if (response == ResponseCode.Success) 
+			if (response == ResponseCode.SUCCESS) 
 			{
          		this.uiDelegate.ShowSuccessDialogAction();
 
@@ -184,7 +184,7 @@ namespace Hamper
 			if (AppConfig.USE_DATAPROVIDER_BACKEND) {
 				return DataProvider.AttemptVerifyAddCustomer (ref verify_customer, null);
 			} else {
-				return ResponseCode.Success;
+				return ResponseCode.SUCCESS;
 			}
 		}
 

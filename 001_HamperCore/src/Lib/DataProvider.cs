@@ -341,12 +341,12 @@ namespace Hamper.Core.Lib
         }
 
         /// <summary>
-        /// Sends an otherwise empty order whose GarmentInfo is built with fetchRelevantData. Only
+        /// Sends an otherwise empty order whose GarmentInfo is built with IsFetchingPrices. Only
         /// metadata.garmentInfo is changed on the caller's metadata.
         /// </summary>
         public static ResponseCode FetchGarmentPrices(ref Metadata metadata, HToken auth_token)
         {
-            Order order = new Order(0) { garmentInfo = new GarmentInfo(fetchRelevantData:true)};
+            Order order = new Order(0) { garmentInfo = new GarmentInfo(IsFetchingPrices:true)};
             HPacket packet = new HPacket(response: ResponseCode.NO_DB_RESPONSE)
             {
                 command = Command.FetchGarmentPrices,

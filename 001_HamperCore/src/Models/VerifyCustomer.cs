@@ -36,8 +36,7 @@ namespace Hamper.Core.Models
             }
             set
             {
-                // The validator is passed the current code, not the new value.
-                FieldValidator.ValidateCode(code);
+                FieldValidator.ValidateCode(value);
                 _code = value;
             }
         }

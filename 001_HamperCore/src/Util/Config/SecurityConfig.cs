@@ -9,10 +9,9 @@ namespace Hamper.Core.Util.Config
         /// </summary>
         private const string _publicKey = "<RSAKeyValue><Modulus>q3u77JJ4S/InHIvc9jfrSrtsFd7kWvTHUOHzSHHR69cPLEi/pGr/Dsxc7wtp5CtOr1/NQpiKCQuW7/LrhZhtY9JDEHQrggpXdIphIIh0bi1vt/EzorjLSO4C49ksvTrOu8llPSpwZJXXbXeB4SHn2ZqNeTVWNQ35SK7OmACp9zU=</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
         /// <summary>
-        /// Kept as a const, so the returned string is exactly this text, including its spacing
-        /// inside the tags.
+        /// The 2048-bit public key, in the same form.
         /// </summary>
-        private const string _publicKey_2048 = "< RSAKeyValue >< Modulus > j9ww3CdovfI5W4xZOa9s6FIfo3VK665mVGH5NjNqVtIciXr2SyRcx7dY40etbD5AbIBymg27TFrE8jeo99vs1 + 7HZdu69kX5Fko6iVpQf4wx6Z/b7m6sIyYm61Q6LFjICbWoLdXmynggefA9Cw5ilfIDgbxwefIHwmsnVNywOSp6fBRA8R+8yD/Sabzzjq9Sa3Mis8VRTFVm6FgBUvtfSx1HGbTjLyjyIDih76iDO6MCOxQRiBihHwWhMiNFVG3uV44eJom3rEJPcKAmSa/wLaEIEDg3VghUmEIRUEsTRcnVAWCvA1DZbZRUONOghDXJlst+J1PHlnxoxG4RjEBInw==</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
+        private const string _publicKey_2048 = "<RSAKeyValue><Modulus>j9ww3CdovfI5W4xZOa9s6FIfo3VK665mVGH5NjNqVtIciXr2SyRcx7dY40etbD5AbIBymg27TFrE8jeo99vs1+7HZdu69kX5Fko6iVpQf4wx6Z/b7m6sIyYm61Q6LFjICbWoLdXmynggefA9Cw5ilfIDgbxwefIHwmsnVNywOSp6fBRA8R+8yD/Sabzzjq9Sa3Mis8VRTFVm6FgBUvtfSx1HGbTjLyjyIDih76iDO6MCOxQRiBihHwWhMiNFVG3uV44eJom3rEJPcKAmSa/wLaEIEDg3VghUmEIRUEsTRcnVAWCvA1DZbZRUONOghDXJlst+J1PHlnxoxG4RjEBInw==</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
         private const bool USE_SECURITY = false;
         #endregion
 

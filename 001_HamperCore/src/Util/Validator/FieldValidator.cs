@@ -84,11 +84,11 @@ namespace Hamper.Core.Util.Validator
         public static void ValidatePhoneNumber(string phone_number)
 		{
             // preprocess phone_number to strip everything out
-            phone_number = phone_number.Replace(" ", "");
-            phone_number = phone_number.Replace("-", "");
-            phone_number = phone_number.Replace("(", "");
-            phone_number = phone_number.Replace(")", "");
-            phone_number = phone_number.Trim();
+            phone_number = phone_number?.Replace(" ", "");
+            phone_number = phone_number?.Replace("-", "");
+            phone_number = phone_number?.Replace("(", "");
+            phone_number = phone_number?.Replace(")", "");
+            phone_number = phone_number?.Trim();
             if (phone_number == null)
             {
                 throw new HamperInvalidInputException(ResponseCode.INVALID_INPUT_PHONE_NUMBER, "invalid phone number detected: null");
@@ -187,7 +187,7 @@ namespace Hamper.Core.Util.Validator
         {
             if (suite_apt_number == null)
             {
-                throw new HamperInvalidInputException(ResponseCode.INVALID_INPUT_ZIP_CODE, "invalid suite/apt number: null");
+                throw new HamperInvalidInputException(ResponseCode.INVALID_INPUT_ADDRESS, "invalid suite/apt number: null");
             }
             else if (suite_apt_number == "")
             {
@@ -198,7 +198,7 @@ namespace Hamper.Core.Util.Validator
                 // apartment/suite # can only be 8 or less characters 
                 if (suite_apt_number.Length > 8)
                 {
-                    throw new HamperInvalidInputException(ResponseCode.INVALID_INPUT_ZIP_CODE, "invalid suite/apt number: " + suite_apt_number);
+                    throw new HamperInvalidInputException(ResponseCode.INVALID_INPUT_ADDRESS, "invalid suite/apt number: " + suite_apt_number);
                 }
             }
         }

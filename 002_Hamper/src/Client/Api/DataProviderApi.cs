@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Hamper.Client.Object;
-using Hamper.Client.Object.MockClass;
 using Hamper.Web.Models;
 using Hamper.Client.Exception;
 using Hamper.CoreV2.Enum;

@@ -19,10 +19,10 @@ namespace Hamper.Shared.GlobalConfigs
         /// Chooses which backend the data provider talks to; only RELEASE counts as the release
         /// server.
         /// </summary>
-        public static Enums.DataProviderServer dataProviderServer = Enums.DataProviderServer.RELEASE;
+        public static Enums.DataProviderServer dataProviderServer = Enums.DataProviderServer.HAMPER_X_RELEASE;
         public static bool IsOnReleaseServer()
         {
-            return dataProviderServer == Enums.DataProviderServer.RELEASE;
+            return dataProviderServer == Enums.DataProviderServer.HAMPER_X_RELEASE;
         }
 
     }

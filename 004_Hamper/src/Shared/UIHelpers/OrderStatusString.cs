@@ -12,7 +12,7 @@ namespace Hamper.Shared.UIHelpers
         {
             switch (status)
             {
-                case OrderStatus.DELIVERED:
+                case OrderStatus.DROPPED:
                     return "Dropped";
                 case OrderStatus.CANCELLED:
                     return "Cancelled";
@@ -26,10 +26,10 @@ namespace Hamper.Shared.UIHelpers
                     return "Picked Up";
                 case OrderStatus.RECEIVED_AT_PLANT:
                     return "Received At Plant";
-                // SENSE and READY are box statuses, shown as dirty or cleaned at the box.
-                case OrderStatus.SENSE:
+                // The two box statuses, shown as dirty or cleaned at the box.
+                case OrderStatus.DIRTY_AT_BOX:
                     return "Dirty At Box";
-                case OrderStatus.READY:
+                case OrderStatus.CLEAN_AT_BOX:
                     return "Cleaned At Box";
                 default:
                     return "";

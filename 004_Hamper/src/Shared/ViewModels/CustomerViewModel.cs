@@ -4,8 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Hamper.Shared.UIHelpers;
-using Hamper.Shared.ServiceClients;
-using Hamper.Shared.ApiServies;
 using Hamper.Core.Lib;
 
 using Hamper.Core.Models;
@@ -14,11 +12,8 @@ using Hamper.Core.Comm.Security;
 using Newtonsoft.Json;
 
 using Hamper.Core.Util.Exception;
-using Hamper.Core.Util.Address;
-using Hamper.Core.Util.PaymentInfo;
 using DataModels = Hamper.Core.Models;
 using Hamper.Shared.GlobalConfigs;
-using Hamper.Shared.Exceptions;
 
 namespace Hamper.Shared.ViewModels
 {
@@ -31,7 +26,7 @@ namespace Hamper.Shared.ViewModels
 			fetchOrdersFromSource = true;
             History_Order_Status = new List<OrderStatus>()
             {
-                OrderStatus.DELIVERED,
+                OrderStatus.DROPPED,
                 OrderStatus.CANCELLED
             };
 
@@ -77,7 +72,7 @@ namespace Hamper.Shared.ViewModels
 					uiDelegate.OnSuccessLoginAction ();
 					return true;
 				// This case breaks out of the switch and reaches the final return false.
-				case ResponseCode.BAD_APP_VERSION:
+				case ResponseCode.INCOMPATIBLE_DPL_VERSION:
 					uiDelegate.ShowErrorDialogAction ("Login Error", "Oops! Your Hamper application is outdated. Please update your Hamper application to the latest vesrion");
 					break;
 				case ResponseCode.SUCCESS:
@@ -116,7 +111,7 @@ namespace Hamper.Shared.ViewModels
 				customer.password = password;
 			} catch (HamperInvalidInputException ex) {
 				switch (ex.response) {
-				case ResponseCode.INVALID_EMAIL:
+				case ResponseCode.INVALID_USERNAME:
 					uiDelegate.ShowErrorDialogAction ("Login Error", "E-mail is in an invalid format. Please try again");
 					break;
 				case ResponseCode.INVALID_PASSWORD:
@@ -142,22 +137,22 @@ namespace Hamper.Shared.ViewModels
 				didFacebookLogin = false;
 				uiDelegate.OnCustomerNotfoundAction ();
 				break;
-			case ResponseCode.LOGIN_WRONG_CREDS:
+			case ResponseCode.INVALID_PASSWORD:
 				uiDelegate.ShowErrorDialogAction ("Login Error", "Invalid email or password. Please try again");
 				break;
-			case ResponseCode.NEEDS_ACCT_VERIF:
+			case ResponseCode.CUSTOMER_NOT_VERIFIED:
 				// The e-mail is stored so that a later VerifyCustomerCode call can send it with
 				// the code. No dialog is shown, so the caller must move to the verification screen
 				// itself.
 				verifyCustomer.email = email;
 				break;
-			case ResponseCode.PASSWORD_LOGIN_FAIL: //trying to use the wrong password
+			case ResponseCode.CUSTOMER_NEED_PASSWORD: //trying to use the wrong password
 				uiDelegate.ShowErrorDialogAction ("Login Error", "Oops! Looks like there is already an account with this e-mail. Please log in through Facebook");
 				break;
-			case ResponseCode.BAD_APP_VERSION:
+			case ResponseCode.INCOMPATIBLE_DPL_VERSION:
 				uiDelegate.ShowErrorDialogAction ("Login Error", "Oops! Your Hamper application is outdated. Please update your Hamper application to the latest vesrion");
 				break;
-			case ResponseCode.INTERNAL_ERROR:
+			case ResponseCode.SYS_DOWN:
 				uiDelegate.ShowErrorDialogAction ("Login Error", "System is currently down");
 				break;
 			case ResponseCode.UNKNOWN:
@@ -220,7 +215,7 @@ namespace Hamper.Shared.ViewModels
 				response = DataProvider.AttemptVerifyAddCustomer (ref verifyCustomer, null);
 			} catch (HamperInvalidInputException ex) {
 				var curr = ex.response;
-				if (curr == ResponseCode.INVALID_VERIFICATION_CODE) {
+				if (curr == ResponseCode.INVALID_CODE) {
 					uiDelegate.ShowErrorDialogAction ("Account Verification", "Invalid verification code. Please try again");
 				} else {
 					uiDelegate.ShowErrorDialogAction ("Account Verification", "Something went wrong. Please try again");
@@ -231,13 +226,13 @@ namespace Hamper.Shared.ViewModels
 			case ResponseCode.CUSTOMER_NOT_FOUND:
 				uiDelegate.ShowErrorDialogAction ("Account Verification", "Customer not found");
 				break;
-			case ResponseCode.VERIFICATION_CODE_MISMATCH:
+			case ResponseCode.INVALID_VALIDATION_CODE:
 				uiDelegate.ShowErrorDialogAction ("Account Verification", "Invalid verification code. Please try again");
 				break;
 			case ResponseCode.SUCCESS:
 				ValidateLogin (email, password);
 				break;
-			case ResponseCode.CUSTOMER_PENALTY_ACTIVE:
+			case ResponseCode.VERIFICATION_ATTEMPTS_LOCKED:
 				uiDelegate.ShowErrorDialogAction ("Account Verification", "This account has been temporarily locked due to too many login attempts. Please try again later");
 				break;
 			}
@@ -263,7 +258,7 @@ namespace Hamper.Shared.ViewModels
 				response = DataProvider.AttemptVerifyAddCustomer (ref verifyCustomer, null);
 			} catch (HamperInvalidInputException ex) {
 				var curr = ex.response;
-				if (curr == ResponseCode.INVALID_VERIFICATION_CODE) {
+				if (curr == ResponseCode.INVALID_CODE) {
 					uiDelegate.ShowErrorDialogAction ("Account Verification", "Invalid verification code. Please try again");
 				} else {
 					uiDelegate.ShowErrorDialogAction ("Account Verification", "Something went wrong. Please try again");
@@ -274,14 +269,14 @@ namespace Hamper.Shared.ViewModels
 			case ResponseCode.CUSTOMER_NOT_FOUND:
 				uiDelegate.ShowErrorDialogAction ("Account Verification", "Customer not found");
 				break;
-			case ResponseCode.VERIFICATION_CODE_MISMATCH:
+			case ResponseCode.INVALID_VALIDATION_CODE:
 				uiDelegate.ShowErrorDialogActionCreateAccount ("Account Verification", "Invalid verification code. Please try again");
 				break;
 			case ResponseCode.SUCCESS:
 				// After a successful verification, the customer is logged in with the credentials
 				// just entered, and that login's result is returned.
 				return ValidateLogin(email,password);
-			case ResponseCode.CUSTOMER_PENALTY_ACTIVE:
+			case ResponseCode.VERIFICATION_ATTEMPTS_LOCKED:
 				uiDelegate.ShowErrorDialogAction ("Account Verification", "This account has been temporarily locked due to too many login attempts. Please try again later");
 				break;
 			}
@@ -394,13 +389,13 @@ namespace Hamper.Shared.ViewModels
                 }
 			} catch (HamperInvalidInputException ex) {
 				switch (ex.response) {
-				case ResponseCode.INVALID_NAME:
+				case ResponseCode.INVALID_INPUT_NAME:
 					uiDelegate.ShowErrorDialogAction ("Account Failed", "Name is in an invalid format. Please try again");
 					break;
-				case ResponseCode.INVALID_EMAIL:
+				case ResponseCode.INVALID_USERNAME:
 					uiDelegate.ShowErrorDialogAction ("Account Failed", "E-mail is in an invalid format. Please try again");
 					break;
-				case ResponseCode.INVALID_PHONE_NUMBER:
+				case ResponseCode.INVALID_INPUT_PHONE_NUMBER:
 					uiDelegate.ShowErrorDialogAction ("Account Failed", "Phone number is in an invalid format. Please try again");
 					break;
 				default:
@@ -481,13 +476,13 @@ namespace Hamper.Shared.ViewModels
                 }
             } catch (HamperInvalidInputException ex) {
 				switch (ex.response) {
-				case ResponseCode.INVALID_NAME:
+				case ResponseCode.INVALID_INPUT_NAME:
 					uiDelegate.ShowErrorDialogAction ("Account Failed", "Name is in an invalid format. Please try again");
 					break;
-				case ResponseCode.INVALID_EMAIL:
+				case ResponseCode.INVALID_USERNAME:
 					uiDelegate.ShowErrorDialogAction ("Account Failed", "E-mail is in an invalid format. Please try again");
 					break;
-				case ResponseCode.INVALID_PHONE_NUMBER:
+				case ResponseCode.INVALID_INPUT_PHONE_NUMBER:
 					uiDelegate.ShowErrorDialogAction ("Account Failed", "Phone number is in an invalid format. Please try again");
 					break;
 				default:

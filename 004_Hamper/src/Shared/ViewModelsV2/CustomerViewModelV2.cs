@@ -226,7 +226,7 @@ namespace Hamper.Shared.ViewModelsV2
             {
                 if (ex.HttpResponse.StatusCode == HttpStatusCode.Unauthorized)
                 {
-                    uiDelegate.OnUnauthorizedSignOut();
+                    uiDelegate.OnUnauthorizedSignOut?.Invoke();
                     return;
                 }
 
@@ -296,7 +296,7 @@ namespace Hamper.Shared.ViewModelsV2
             catch (HamperResponseException ex)
             {
                 Client.Exception.HamperResponse.ExceptionType exType = ex.response.GetErrorType();
-                if (exType == Client.Exception.HamperResponse.ExceptionType.CUSTOMER_DOES_NOT_EXIST)
+                if (exType == Client.Exception.HamperResponse.ExceptionType.IncompleteCustomerException)
                 {
                     _customer = JsonConvert.DeserializeObject<Customer>(ex.response.GetErrorDescription().Replace("\\", ""), new JsonSerializerSettings
                     {
@@ -347,7 +347,7 @@ namespace Hamper.Shared.ViewModelsV2
                         OnErrorDataLoad(ex.HttpResponse.Content.ReadAsStringAsync().Result.Replace("\"", ""));
                         break;
                     case HttpStatusCode.Unauthorized:
-                        uiDelegate.OnUnauthorizedSignOut();
+                        uiDelegate.OnUnauthorizedSignOut?.Invoke();
                         return;
                 }
             }
@@ -400,7 +400,7 @@ namespace Hamper.Shared.ViewModelsV2
                         OnErrorDataLoad(ex.HttpResponse.Content.ReadAsStringAsync().Result.Replace("\"", ""));
                         break;
                     case HttpStatusCode.Unauthorized:
-                        uiDelegate.OnUnauthorizedSignOut();
+                        uiDelegate.OnUnauthorizedSignOut?.Invoke();
                         return;
                 }
             }
@@ -451,7 +451,7 @@ namespace Hamper.Shared.ViewModelsV2
                         OnErrorDataLoad(ex.HttpResponse.Content.ReadAsStringAsync().Result.Replace("\"", ""));
                         break;
                     case HttpStatusCode.Unauthorized:
-                        uiDelegate.OnUnauthorizedSignOut();
+                        uiDelegate.OnUnauthorizedSignOut?.Invoke();
                         return;
                 }
             }
@@ -617,19 +617,19 @@ namespace Hamper.Shared.ViewModelsV2
             catch (HamperWebException ex)
             {
                 var status = ex.HttpResponse.StatusCode;
-                uiDelegate.ShowErrorDialogAction(ex.HttpResponse.Content.ReadAsStringAsync().Result.Replace("\"", ""), null);
+                uiDelegate.ShowErrorDialogAction?.Invoke(ex.HttpResponse.Content.ReadAsStringAsync().Result.Replace("\"", ""), null);
             }
             catch (TaskCanceledException)
             {
-                uiDelegate.ShowErrorDialogAction("Oops, something went wrong", null);
+                uiDelegate.ShowErrorDialogAction?.Invoke("Oops, something went wrong", null);
             }
             catch (System.Net.Http.HttpRequestException)
             {
-                uiDelegate.ShowErrorDialogAction("Request Timed Out", null);
+                uiDelegate.ShowErrorDialogAction?.Invoke("Request Timed Out", null);
             }
             catch (Exception)
             {
-                uiDelegate.ShowErrorDialogAction("Oops, something went wrong", null);
+                uiDelegate.ShowErrorDialogAction?.Invoke("Oops, something went wrong", null);
             }
         }
 

@@ -91,7 +91,7 @@ namespace Hamper.Shared.ViewModelsV2
                 {
                     // A 401 signs the user out instead of reporting an error, and OnErrorDataLoad
                     // is not called.
-                    this.uiDelegate.OnUnauthorizedSignOut();
+                    this.uiDelegate.OnUnauthorizedSignOut?.Invoke();
                 }
                 else
                 {

@@ -83,7 +83,7 @@ namespace Hamper.Shared.ViewModelsV2
                 }
                 else if (hStatusCode == System.Net.HttpStatusCode.Unauthorized)
                 {
-                    this.uiDelegate.OnUnauthorizedSignOut();
+                    this.uiDelegate.OnUnauthorizedSignOut?.Invoke();
                 }
             }
             catch (TaskCanceledException)

@@ -1,5 +1,6 @@
 using Hamper.Client.Api;
 using Hamper.Client.Exception;
+using Hamper.CoreV2.Enum;
 using Hamper.Shared.UIHelpers;
 using Hamper.Web.Models;
 using Newtonsoft.Json;
@@ -115,7 +116,7 @@ namespace Hamper.Shared.ViewModelsV2
                 // An unauthorized response signs the user out and skips the error callback.
                 if (errorCode == HttpStatusCode.Unauthorized)
                 {
-                    uiDelegate.OnUnauthorizedSignOut();
+                    uiDelegate.OnUnauthorizedSignOut?.Invoke();
                     return;
                 }
                 // This blocks on reading the response body to show the server's message.
@@ -153,7 +154,7 @@ namespace Hamper.Shared.ViewModelsV2
                 HttpStatusCode errorCode = ex.HttpResponse.StatusCode;
                 if (errorCode == HttpStatusCode.Unauthorized)
                 {
-                    uiDelegate.OnUnauthorizedSignOut();
+                    uiDelegate.OnUnauthorizedSignOut?.Invoke();
                 }
                 else
                 {
@@ -199,7 +200,7 @@ namespace Hamper.Shared.ViewModelsV2
                 HttpStatusCode errorCode = ex.HttpResponse.StatusCode;
                 if (errorCode == HttpStatusCode.Unauthorized)
                 {
-                    uiDelegate.OnUnauthorizedSignOut();
+                    uiDelegate.OnUnauthorizedSignOut?.Invoke();
                 }
                 else
                 {
@@ -234,8 +235,8 @@ namespace Hamper.Shared.ViewModelsV2
             {
                 // The status is set locally on both objects before the server call and is not
                 // reverted if the call fails.
-                order.statusID = (int)HamperStatus.Cancelled;
-                _fetchedOrderInfo.statusID = (int)HamperStatus.Cancelled;
+                order.statusID = (int)Enums.OrderStatus.CANCELLED;
+                _fetchedOrderInfo.statusID = (int)Enums.OrderStatus.CANCELLED;
                 _fetchedOrderInfo.status_str = await DataProviderApi.UpdateOrderStatus(order);
 
                 // Cancelling moves the order between lists, so both lists and the detail cache are
@@ -250,7 +251,7 @@ namespace Hamper.Shared.ViewModelsV2
                 HttpStatusCode errorCode = ex.HttpResponse.StatusCode;
                 if (errorCode == HttpStatusCode.Unauthorized)
                 {
-                    uiDelegate.OnUnauthorizedSignOut();
+                    uiDelegate.OnUnauthorizedSignOut?.Invoke();
                     return;
                 }
                 OnErrorDataLoad("Cancel Order Error", "Oops. Something went wrong.");
@@ -325,7 +326,7 @@ namespace Hamper.Shared.ViewModelsV2
                 HttpStatusCode errorCode = ex.HttpResponse.StatusCode;
                 if (errorCode == HttpStatusCode.Unauthorized)
                 {
-                    uiDelegate.OnUnauthorizedSignOut();
+                    uiDelegate.OnUnauthorizedSignOut?.Invoke();
                     return;
                 }
                 OnErrorDataLoad("Oops, something went wrong");

@@ -1,4 +1,3 @@
-using DataProviderLibV2.Model;
 using Hamper.Client.Api;
 using Hamper.Web.Models;
 using Hamper.Shared.UIHelpers;

@@ -49,7 +49,7 @@ namespace Hamper.Shared.ViewModelsV2
                 } 
                 else if (errorCode == HttpStatusCode.Unauthorized)
                 {
-                    uiDelegate.OnUnauthorizedSignOut();
+                    uiDelegate.OnUnauthorizedSignOut?.Invoke();
                     return;
                 }
             }
@@ -98,7 +98,7 @@ namespace Hamper.Shared.ViewModelsV2
                 }
                 else if (errorCode == HttpStatusCode.Unauthorized)
                 {
-                    uiDelegate.OnUnauthorizedSignOut();
+                    uiDelegate.OnUnauthorizedSignOut?.Invoke();
                     return;
                 }
             }
