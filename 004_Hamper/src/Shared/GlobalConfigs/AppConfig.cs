@@ -16,7 +16,7 @@ namespace Hamper.Shared.GlobalConfigs
 
         public static bool USE_DATAPROVIDER_BACKEND = true;
         /// <summary>
-        /// Chooses which backend the data provider talks to; only RELEASE counts as the release
+        /// Chooses which backend the data provider talks to; only HAMPER_X_RELEASE counts as the release
         /// server.
         /// </summary>
         public static Enums.DataProviderServer dataProviderServer = Enums.DataProviderServer.HAMPER_X_RELEASE;

@@ -361,7 +361,7 @@ namespace Hamper.Shared.ViewModels
 
 		public bool IsAddressDifferent (string address, string apt, string zip)
 		{
-			return (address != customer.first_name || apt != customer.last_name || zip != customer.phone_number);
+			return (address != customer.street_address_1 || apt != customer.suite_1 || zip != customer.zip_1);
 
 		}
 
@@ -373,8 +373,8 @@ namespace Hamper.Shared.ViewModels
 			try { 
                 if (String.IsNullOrEmpty(phone))
                 {
-                    customer.phone_number = first;
-                    customer.password = last;
+                    customer.first_name = first;
+                    customer.last_name = last;
                     originalCustomer.first_name = first;
                     originalCustomer.last_name = last;
                 }
