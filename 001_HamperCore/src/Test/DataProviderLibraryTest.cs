@@ -804,7 +804,8 @@ namespace Hamper.Core.Test
 			Logger.Instance.Info ("TestSendSupportMessage","DataProviderLibraryTest");
 
 			string message = "hi i love Hamper, you guys are the best!!";
-			ResponseCode ret = DataProvider.SendSupportMessage(1076, message);
+			// The test customer's own id (it was a fixed 1076, a customer the server need not have).
+			ResponseCode ret = DataProvider.SendSupportMessage(addCustomer.customerID, message);
 			
 			return ret == ResponseCode.SUCCESS;
 		}

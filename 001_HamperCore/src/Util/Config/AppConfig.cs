@@ -49,6 +49,9 @@ namespace Hamper.Core.Util.Config
         /// </summary>
         public static string GetServerIP()
         {
+            // HAMPER_SERVER_URL, when set, names the server instead (e.g. the local stand-in).
+            string server_url = System.Environment.GetEnvironmentVariable("HAMPER_SERVER_URL");
+            if (!string.IsNullOrEmpty(server_url)) return server_url.TrimEnd('/') + "/";
             string server_addr = "";
             if (USE_LOCAL_HAMPER_SERVER)
             {

@@ -65,6 +65,9 @@ namespace Hamper.Client.Api
                     client.BaseAddress = new Uri(LOCALHOST_SERVER_STR);
                     break;
             }
+            // HAMPER_SERVER_URL, when set, replaces the address chosen above (e.g. the local stand-in).
+            string serverUrl = Environment.GetEnvironmentVariable("HAMPER_SERVER_URL");
+            if (!String.IsNullOrEmpty(serverUrl)) client.BaseAddress = new Uri(serverUrl.TrimEnd('/') + "/");
         }
 
 
