@@ -2,7 +2,6 @@ using Android.App;
 using Android.OS;
 using Android.Util;
 using Hamper.Shared.Controller;
-using Hamper.Shared.Server;
 using System;
 
 namespace Hamper.Droid

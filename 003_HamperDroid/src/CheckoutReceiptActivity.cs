@@ -149,7 +149,7 @@ namespace Hamper.Droid
             {
                 tvPaymentCardNumber.Visibility = ViewStates.Visible;
                 btnAddPayment.Visibility = ViewStates.Invisible;
-                tvPaymentCardNumber.Text = vmController.paymentViewModel.getDefaultSourceAsString(shortFormat: false);
+                tvPaymentCardNumber.Text = vmController.paymentViewModel.getDefaultSourceAsString(includeDefault: false);
                 paymentCardImage.Visibility = ViewStates.Visible;
                 paymentCardImage.SetImageResource(PaymentHelper.GetPaymenMethodImageId(vmController.paymentViewModel.getDefaultBrandAsString()));
             }

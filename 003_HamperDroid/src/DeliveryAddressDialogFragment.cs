@@ -8,8 +8,6 @@ using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using HamperShared.Shared.Dto.Delivery;
-using HamperShared.Shared.Dto.Delivery.Internal;
 using Hamper.Shared.Controller;
 using Hamper.Shared.ViewModelsV2;
 using Java.IO;

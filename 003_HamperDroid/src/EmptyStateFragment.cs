@@ -5,7 +5,6 @@ using Android.Widget;
 using JsonConverter;
 using Hamper.Web.Models;
 using Android.Content;
-using Hamper.Shared.ViewModelsV2.Interfaces;
 using Android.Util;
 
 namespace Hamper.Droid

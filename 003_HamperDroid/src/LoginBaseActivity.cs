@@ -7,7 +7,6 @@ using Android.Widget;
 using Hamper.Client.Api;
 using Hamper.Shared.UIHelpers;
 using Hamper.Shared.ViewModelsV2;
-using Hamper.Shared.ViewModelsV2.Interfaces;
 using Xamarin.Facebook;
 using Xamarin.Facebook.Login;
 

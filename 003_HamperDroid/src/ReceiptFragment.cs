@@ -208,7 +208,7 @@ namespace Hamper.Droid
         /// </summary>
         private void Checkout()
         {
-            if (vmController.orderViewModel.getOrderStatusAsEnum() == OrderStatus.Confirmed)
+            if (vmController.orderViewModel.getOrderStatusAsEnum() == OrderStatus.PICKED_UP)
             {
                 if (vmController.orderViewModel.getOrderTotal() <= 0.00m)
                 {
@@ -290,24 +290,24 @@ namespace Hamper.Droid
 
             switch (vmController.orderViewModel.getOrderStatusAsEnum())
             {
-                case OrderStatus.Placed:
+                case OrderStatus.INITIATED:
                     EnableEditPayButton(true);
                     EnableCancelButton(vmController.orderViewModel.isOrderCancellable());
                     isEditMode = true;
                     break;
-                case OrderStatus.Confirmed:
+                case OrderStatus.PICKED_UP:
                     editOrderButton.SetBackgroundResource(Resource.Drawable.buttonWithRoundedCorners);
                     editOrderButton.Text = "Pay";
                     EnableEditPayButton(!vmController.orderViewModel.hasPaid());
                     break;
-                case OrderStatus.Fulfilled:
+                case OrderStatus.OUT_FOR_DELIVERY:
                     editOrderButton.SetBackgroundResource(Resource.Drawable.buttonWithRoundedCorners);
                     EnableEditPayButton(!vmController.orderViewModel.hasPaid());
                     break;
-                case OrderStatus.Cancelled:
+                case OrderStatus.CANCELLED:
                     tvPaymentStatus.Text = "Cancelled";
                     break;
-                case OrderStatus.Delivered:
+                case OrderStatus.DROPPED:
                     // Dont allow any edits or cancels
                     break;
             }

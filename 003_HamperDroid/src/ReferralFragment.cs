@@ -6,7 +6,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using Android.Content;
-using HamperShared.ViewModel;
 using Com.Stripe.Android.View;
 using Android.Text;
 
