@@ -35,7 +35,7 @@ namespace Hamper
 			return order.orderID;
 		}
 			
-		public void resetOrder()
+		public virtual void resetOrder()
 		{
 			order = null;
 			order = new Order (0);

@@ -28,8 +28,8 @@ namespace Hamper
 
 
 		/// <summary>
-		/// The base constructor has already run resetOrder, and because that method is hidden here
-		/// with new, the base version runs, so the customer ID is set again.
+		/// The base constructor has already run resetOrder, this class's override, which leaves the
+		/// customer ID at 0, so it is set here.
 		/// </summary>
 		public PlaceOrderViewModel (Hamper.Shared.UIHelpers.ViewModelUIDelegate uiDelegate) 
 			: base(uiDelegate)
@@ -51,10 +51,11 @@ namespace Hamper
 		}
 
 		/// <summary>
-		/// This hides OrderViewModel.resetOrder, so it runs only through a PlaceOrderViewModel
-		/// reference. It sets customerID to 0 and clears the promo state by building a new Order.
+		/// This overrides OrderViewModel.resetOrder, so the base constructor runs it too and the
+		/// order starts with the price list. It sets customerID to 0 and clears the promo state by
+		/// building a new Order.
 		/// </summary>
-		public void resetOrder()
+		public override void resetOrder()
 		{
 			order = null;
 			order = new Order (0);

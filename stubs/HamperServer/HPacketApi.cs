@@ -193,7 +193,9 @@ namespace HamperServer
             Core.Order sent = p.order;
             if (sent == null) return ResponseCode.INVALID_ORDER;
             Web.Order o = sent.orderID == 0 ? null : s.OrderOf(sent.orderID, sent.customerID);
-            if (o == null && (p.command != Command.AddOrder || sent.orderID != 0)) return ResponseCode.ORDER_NOT_FOUND;
+            // A new order (id 0) may be saved, or have a promo code checked before its first save.
+            if (o == null && (sent.orderID != 0 || (p.command != Command.AddOrder && p.command != Command.ApplyPromo))) return ResponseCode.ORDER_NOT_FOUND;
+            if (o == null && s.ById(sent.customerID) == null) return ResponseCode.CUSTOMER_NOT_FOUND;
             switch (p.command)
             {
                 case Command.FetchOrder:
@@ -214,13 +216,12 @@ namespace HamperServer
                 case Command.ApplyPromo:
                     // Only checks the code; a save (AddOrder) is what attaches and redeems it.
                     Web.Promo promo = s.FindPromo(sent.promo == null ? null : sent.promo.code);
-                    string error = s.PromoError(promo, o.customerID);
+                    string error = s.PromoError(promo, o == null ? sent.customerID : o.customerID);
                     if (error != null) return error == "expired" ? ResponseCode.EXPIRED_PROMO_CODE : error == "used" ? ResponseCode.PROMO_PREVIOUSLY_USED : ResponseCode.INVALID_CODE;
                     sent.promo = ToCore(promo);
                     return ResponseCode.SUCCESS;
 
                 default:
-                    if (o == null && s.ById(sent.customerID) == null) return ResponseCode.CUSTOMER_NOT_FOUND;
                     string lineError;
                     List<Web.GarmentInfo> lines = s.Lines((sent.garmentInfo == null ? new List<Core.Garment>() : sent.garmentInfo.garments)
                         .Select(g => new Web.GarmentInfo { id = g.id, count = g.count }), 0, out lineError);
@@ -266,6 +267,9 @@ namespace HamperServer
         private static void ToCore(Web.Customer c, Core.Customer to)
         {
             to.customerID = c.customerID;
+            // Every profile field goes out, empty when never set, as the real server's columns do:
+            // the 001 setters reject null, and the older view models copy the customer through JSON.
+            foreach (string name in CustomerFields) typeof(Core.Customer).GetProperty(name).SetValue(to, "");
             Copy(c, to, CustomerFields);
             to.verified = c.verified;
             to.createdOn = c.createdOn.ToLocalTime();

@@ -213,6 +213,7 @@ namespace Hamper.Tests
         }
     }
 
+    [Collection("server")]
     public class ServiceContainerTests
     {
         class Probe { public int Id; }
