@@ -172,7 +172,7 @@ namespace Hamper.Droid
         /// </summary>
         protected void OnVerifyCodeError(string errorMessage)
         {
-            OnLoginError(errorMessage);
+            errorDialog.ShowErrorDialog(this, errorMessage);
             OnCustomerNotVerified();
         }
 
