@@ -199,6 +199,40 @@ namespace Hamper.Droid
 			public const int view_login = 0x7f070092;
 			public const int view_signup = 0x7f070093;
 			public const int webView = 0x7f070094;
+			public const int lvLaundryGarments = 0x7f070095;
+			public const int lvDryCleaningGarments = 0x7f070096;
+			public const int llOrderDetails = 0x7f070097;
+			public const int btnWashNFold = 0x7f070098;
+			public const int etSpecialInstructions = 0x7f070099;
+			public const int btnDeliveryAddress = 0x7f07009a;
+			public const int btnPickupTime = 0x7f07009b;
+			public const int btnDropoffTime = 0x7f07009c;
+			public const int tvOrderGarmentCount = 0x7f07009d;
+			public const int tvOrderSubtotal = 0x7f07009e;
+			public const int btnPlaceOrderNext = 0x7f07009f;
+			public const int tvGarmentCount = 0x7f0700a0;
+			public const int tvGarmentName = 0x7f0700a1;
+			public const int tvGarmentPrice = 0x7f0700a2;
+			public const int tvProfileName = 0x7f0700a3;
+			public const int tvProfileEmail = 0x7f0700a4;
+			public const int tvProfilePhone = 0x7f0700a5;
+			public const int btnEditProfile = 0x7f0700a6;
+			public const int tvAddressTitle = 0x7f0700a7;
+			public const int tvAddressStreet = 0x7f0700a8;
+			public const int tvAddressSuite = 0x7f0700a9;
+			public const int tvAddressZip = 0x7f0700aa;
+			public const int btnEditAddress = 0x7f0700ab;
+			public const int etFirstName = 0x7f0700ac;
+			public const int etLastName = 0x7f0700ad;
+			public const int etPhoneNumber = 0x7f0700ae;
+			public const int btnCancelProfile = 0x7f0700af;
+			public const int btnSaveProfile = 0x7f0700b0;
+			public const int tvEditAddressTitle = 0x7f0700b1;
+			public const int etStreetAddress = 0x7f0700b2;
+			public const int etSuite = 0x7f0700b3;
+			public const int etZipCode = 0x7f0700b4;
+			public const int btnCancelAddress = 0x7f0700b5;
+			public const int btnSaveAddress = 0x7f0700b6;
 		}
 		public partial class Layout
 		{
@@ -231,6 +265,12 @@ namespace Hamper.Droid
 			public const int list_dialog_action = 0x7f04001a;
 			public const int nav_header = 0x7f04001b;
 			public const int referral_layout = 0x7f04001c;
+			public const int activity_place_order = 0x7f04001d;
+			public const int cell_garment = 0x7f04001e;
+			public const int fragment_display_address = 0x7f04001f;
+			public const int fragment_display_profile = 0x7f040020;
+			public const int fragment_edit_address = 0x7f040021;
+			public const int fragment_edit_profile = 0x7f040022;
 		}
 		public partial class Menu
 		{

@@ -376,24 +376,9 @@ namespace Hamper.Droid
             if (count > 0)
             {
                 LoadGarmentItems();
-                // Shows the raw decimal sum with no currency format, unlike the "$0.00" format
-                // used on first load.
-                orderTotal.Text = "" + CalculateTotal();
+                orderTotal.Text = string.Format("{0:$0.00}", vmController.orderViewModel.getOrderTotal());
             }
             ++count;
-        }
-
-        /// <summary>
-        /// Each part is rounded to cents before adding, so the total matches the receipt lines:
-        /// 10.004 + 2.004 + 0.004 gives 12.00, not the 12.01 a single rounding of the sum would
-        /// give.
-        /// </summary>
-        private decimal CalculateTotal()
-        {
-            decimal total = Math.Round(vmController.orderViewModel.getSubtotal(), 2);
-            total += Math.Round(vmController.orderViewModel.getDeliveryFee(), 2);
-            total += Math.Round(vmController.orderViewModel.getTaxAmount(), 2);
-            return total;
         }
 
         private void LoadGarmentItems()

@@ -27,6 +27,9 @@ namespace Hamper.Tests
         public ServerFixture()
         {
             App = ServerApp.Build(new[] { "--urls", "http://127.0.0.1:0" });
+            // A reply over a network takes time. In-process one can be there before the client
+            // awaits it, and the app's callbacks would then run inside the call that asked.
+            App.Use(async (context, next) => { await Task.Delay(5); await next(context); });
             App.StartAsync().GetAwaiter().GetResult();
             Url = App.Urls.Single() + "/";
             Store = App.Services.GetRequiredService<Store>();
