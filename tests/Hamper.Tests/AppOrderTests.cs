@@ -26,47 +26,13 @@ namespace Hamper.Tests
             this.server = server;
         }
 
-        /// <summary>A phone (its own device folder) with the app started; commands must act without a complaint.</summary>
-        sealed class Phone : IDisposable
-        {
-            public readonly string Dir;
-            readonly Host host;
-
-            public Phone(string dir = null)
-            {
-                Dir = dir ?? Path.Combine(Path.GetTempPath(), "hamper-phone-" + Guid.NewGuid().ToString("N"));
-                host = new Host(Dir);
-                Do("start");
-            }
-
-            public string Screen => host.Execute("screen");
-
-            public void Do(params string[] lines)
-            {
-                foreach (string line in lines)
-                {
-                    string said = host.Execute(line);
-                    Assert.True(said == "", line + ": " + said);
-                }
-            }
-
-            /// <summary>The same phone after the app's process ended and the app is opened again.</summary>
-            public Phone Relaunch()
-            {
-                host.Dispose();
-                return new Phone(Dir);
-            }
-
-            public void Dispose() => host.Dispose();
-        }
-
         /// <summary>A new customer (home 1 Main St, 77003) signed in on a new phone.</summary>
         async Task<(Customer, Phone)> SignedIn(Func<Customer, Task> before = null)
         {
             Customer c = await server.NewCustomer();
             if (before != null) await before(c);
             var phone = new Phone();
-            phone.Do("tap btn_login", "type et_loginEmail " + c.email, "type et_loginPassword pw-" + c.email, "tap btn_next_login_signup");
+            phone.LogIn(c.email, "pw-" + c.email);
             return (c, phone);
         }
 

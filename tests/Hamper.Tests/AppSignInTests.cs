@@ -23,50 +23,12 @@ namespace Hamper.Tests
             this.server = server;
         }
 
-        /// <summary>A phone (its own device folder) with the app started; commands must act without a complaint.</summary>
-        sealed class Phone : IDisposable
-        {
-            public readonly string Dir;
-            readonly Host host;
-
-            public Phone(string dir = null)
-            {
-                Dir = dir ?? Path.Combine(Path.GetTempPath(), "hamper-phone-" + Guid.NewGuid().ToString("N"));
-                host = new Host(Dir);
-                Do("start");
-            }
-
-            public string Screen => host.Execute("screen");
-
-            public void Do(params string[] lines)
-            {
-                foreach (string line in lines)
-                    Assert.True(host.Execute(line) == "", line + ": " + host.Execute(line));
-            }
-
-            /// <summary>The same phone after the app's process ended and the app is opened again.</summary>
-            public Phone Relaunch()
-            {
-                host.Dispose();
-                return new Phone(Dir);
-            }
-
-            public void Dispose()
-            {
-                host.Dispose();
-                if (Directory.Exists(Dir)) Directory.Delete(Dir, true);
-            }
-        }
-
         string Code(string email, string kind)
         {
             Customer c;
             lock (server.Store.Gate) c = server.Store.ByEmail(email);
             return server.MailedCode(c.customerID, kind).ToString();
         }
-
-        static void LogIn(Phone phone, string email, string password) =>
-            phone.Do("tap btn_login", "type et_loginEmail " + email, "type et_loginPassword " + password, "tap btn_next_login_signup");
 
         static void AssertHome(Phone phone, string name, string email)
         {
@@ -100,7 +62,7 @@ namespace Hamper.Tests
         public void WrongPasswordShowsTheServersMessage()
         {
             using var phone = new Phone();
-            LogIn(phone, "demo@mail.example", "not-the-password");
+            phone.LogIn("demo@mail.example", "not-the-password");
             string screen = phone.Screen;
             Assert.StartsWith("activity LoginActivity", screen);
             Assert.Contains("dialog ErrorDialogFragment", screen);
@@ -177,7 +139,7 @@ namespace Hamper.Tests
         {
             Customer c = await server.NewCustomer();
             var phone = new Phone();
-            LogIn(phone, c.email, "pw-" + c.email);
+            phone.LogIn(c.email, "pw-" + c.email);
             using (phone = phone.Relaunch())
                 AssertHome(phone, "Ann Lee", c.email);
         }
@@ -187,7 +149,7 @@ namespace Hamper.Tests
         {
             Customer c = await server.NewCustomer();
             var phone = new Phone();
-            LogIn(phone, c.email, "pw-" + c.email);
+            phone.LogIn(c.email, "pw-" + c.email);
             phone.Do("tap home", "menu tvLogout");
             Assert.StartsWith("activity HamperActivity", phone.Screen);
             using (phone = phone.Relaunch())
