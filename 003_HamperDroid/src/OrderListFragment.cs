@@ -163,18 +163,18 @@ namespace Hamper.Droid
 
         protected void OnSuccessOrderLoad()
         {
-            // A reload that returns no orders keeps the old adapter, so the previous cards stay on
-            // screen.
-            if(orderListType == OrderListType.CURRENT_ORDERS && BaseFragment.GetVmController().orderViewModel.getCurrentOrders().Count > 0)
+            // The reloaded orders replace the list, even when there are none, so the cards, a tap
+            // on one and a later resume all use them.
+            if(orderListType == OrderListType.CURRENT_ORDERS)
             {
                 ListAdapter = new OrderListAdapter(Activity
-                                               , BaseFragment.GetVmController().orderViewModel.getCurrentOrders()
+                                               , orderList = BaseFragment.GetVmController().orderViewModel.getCurrentOrders()
                                                , dropOffText, pickUpText, orderListType);
             }
-			else if(orderListType == OrderListType.HISTORY_ORDERS && BaseFragment.GetVmController().orderViewModel.getHistoryOrders().Count > 0)
+			else if(orderListType == OrderListType.HISTORY_ORDERS)
             {
 				ListAdapter = new OrderListAdapter(Activity
-											   , BaseFragment.GetVmController().orderViewModel.getHistoryOrders()
+											   , orderList = BaseFragment.GetVmController().orderViewModel.getHistoryOrders()
 											   , dropOffText, pickUpText, orderListType);
             }
 

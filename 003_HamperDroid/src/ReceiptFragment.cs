@@ -430,7 +430,8 @@ namespace Hamper.Droid
 
         protected void OnOrderCancelErrorCallback(string errorMessageTitle, string errorMessageDetail)
         {
-            cancelOrderDialog.Dismiss();
+            DismissProgressDialog();
+            cancelOrderDialog?.Dismiss();
             errorDialog.ShowErrorDialog(Activity, errorMessageDetail);
         }
 
@@ -443,8 +444,8 @@ namespace Hamper.Droid
 
         protected void OnChargeOrderErrorCallback(string errorMessage)
         {
-            // Routes charge failures through the cancel error path, which dismisses
-            // cancelOrderDialog; that field is null unless a cancel dialog was opened earlier.
+            // Routes charge failures through the cancel error path, which also dismisses
+            // cancelOrderDialog when a cancel dialog was opened earlier.
             OnOrderCancelErrorCallback("", errorMessage);
         }
 

@@ -3,6 +3,7 @@
 // referral credit balance in memory. Only the members that the project calls are here.
 using System;
 using System.Collections.Generic;
+using System.Threading;
 
 namespace BranchXamarinSDK
 {
@@ -31,15 +32,15 @@ namespace BranchXamarinSDK
             string alias = string.IsNullOrEmpty(linkProperties.alias) ? Guid.NewGuid().ToString("n").Substring(0, 8) : linkProperties.alias;
             if (!aliasesTaken.Add(alias))
             {
-                callback.UrlRequestError(new BranchError { ErrorCode = -105, ErrorMessage = "Alias " + alias + " is already taken" });
+                Later(() => callback.UrlRequestError(new BranchError { ErrorCode = -105, ErrorMessage = "Alias " + alias + " is already taken" }));
                 return;
             }
-            callback.ReceivedUrl("https://link.example/" + alias);
+            Later(() => callback.ReceivedUrl("https://link.example/" + alias));
         }
 
         public virtual void LoadRewards(IBranchRewardsInterface callback)
         {
-            callback.RewardsLoaded();
+            Later(callback.RewardsLoaded);
         }
 
         public virtual int GetCredits()
@@ -51,11 +52,22 @@ namespace BranchXamarinSDK
         {
             if (amount > credits)
             {
-                callback.RewardsRequestError(new BranchError { ErrorCode = -116, ErrorMessage = "Not enough credits in " + bucket });
+                Later(() => callback.RewardsRequestError(new BranchError { ErrorCode = -116, ErrorMessage = "Not enough credits in " + bucket }));
                 return;
             }
             credits -= amount;
-            callback.RewardsRedeemed();
+            Later(callback.RewardsRedeemed);
+        }
+
+        /// <summary>
+        /// Branch answers over the network, so a callback comes after the call has returned: posted
+        /// to the caller's thread (its SynchronizationContext, the app's UI thread); without one, at once.
+        /// </summary>
+        static void Later(Action callback)
+        {
+            SynchronizationContext context = SynchronizationContext.Current;
+            if (context != null) context.Post(_ => callback(), null);
+            else callback();
         }
 
         public virtual void UserCompletedAction(string action, Dictionary<string, object> metadata = null)

@@ -1,8 +1,9 @@
 // Stand-in for the backend server (not part of the project): the REST API that 002's
 // DataProviderApi calls for the view models (shared/reference/rest_api.md). Bodies are the
 // project's own classes through Newtonsoft.Json, so wire names are the C# member names. Errors
-// are 400 (or 403/404/402) with a JSON string the app shows; 401 only for a Bearer token the
-// server does not know. The box and admin calls, which nothing makes, are left out.
+// are 400 (or 403/404/402) with a JSON string the app shows (plain text for the card calls); 401
+// only for a Bearer token the server does not know. The box and admin calls, which nothing makes,
+// are left out.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -61,6 +62,12 @@ namespace HamperServer
         private static IResult Fail(string message, int status = 400)
         {
             return Results.Content(JsonConvert.SerializeObject(message), "application/json", Encoding.UTF8, status);
+        }
+
+        /// <summary>PaymentViewModel shows an error body as it comes, so the card and charge calls answer in plain text.</summary>
+        private static IResult FailText(string message, int status = 400)
+        {
+            return Results.Content(message, "text/plain", Encoding.UTF8, status);
         }
 
         private static readonly IResult NotYours = Fail("This belongs to another account", 403);
@@ -410,14 +417,14 @@ namespace HamperServer
             {
                 if (!call.Mine("customerID")) return NotYours;
                 HamperStripeCard card = s.AddCard(call.who.customerID, call.Query("token"));
-                return card == null ? Fail("This card could not be saved: the card token is not valid") : Json(card);
+                return card == null ? FailText("This card could not be saved: the card token is not valid") : Json(card);
             });
 
             On(app, s, "DELETE", "api/payment", true, call =>
             {
                 if (!call.Mine("customerId")) return NotYours;
                 HamperStripeCard card = s.DeleteCard(call.who.customerID, call.Query("cardId"));
-                return card == null ? Fail("Card not found", 404) : Json(card);
+                return card == null ? FailText("Card not found", 404) : Json(card);
             });
 
             // Billing: declined unless a test has set the store to pay.
@@ -426,21 +433,21 @@ namespace HamperServer
                 Order o = s.OrderOf(call.Int("orderID"), call.who.customerID);
                 if (o == null)
                 {
-                    return Fail("Order not found", 404);
+                    return FailText("Order not found", 404);
                 }
                 if (o.hasPaid || o.statusID == (int)Enums.OrderStatus.CANCELLED)
                 {
-                    return Fail(o.hasPaid ? "This order has already been paid" : "A cancelled order cannot be paid");
+                    return FailText(o.hasPaid ? "This order has already been paid" : "A cancelled order cannot be paid");
                 }
                 HamperStripeCustomer wallet = s.Wallet(call.who.customerID);
                 HamperStripeCard card = wallet.cards.FirstOrDefault(c => c.id == wallet.default_card);
                 if (card == null)
                 {
-                    return Fail("Please add a card first");
+                    return FailText("Please add a card first");
                 }
                 if (!s.ChargesSucceed)
                 {
-                    return Fail("Your card was declined", 402);
+                    return FailText("Your card was declined", 402);
                 }
                 o.hasPaid = true;
                 o.paymentMethod = JsonConvert.SerializeObject(card);

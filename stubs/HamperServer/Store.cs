@@ -32,6 +32,7 @@ namespace HamperServer
         public List<Promo> promos;
         public List<FacebookUser> facebookUsers;
         public List<Customer> customers;
+        public List<Order> orders;
     }
 
     /// <summary>A code mailed to a customer: "verify" (new account) or "reset" (password).</summary>
@@ -76,6 +77,12 @@ namespace HamperServer
             foreach (Customer c in Seed.customers)
             {
                 AddCustomer(c, true, null);
+            }
+            foreach (Order o in Seed.orders)
+            {
+                string error;
+                o.GarmentInfo = Lines(o.GarmentInfo, 0, out error);
+                NewOrder(o);
             }
         }
 

@@ -32,6 +32,7 @@ namespace Android.App
         static readonly List<Dialog> dialogs = new List<Dialog>();
         static readonly List<string> toasts = new List<string>();
         static readonly List<Intent> external = new List<Intent>();
+        static Intent otherApp;
         static readonly Queue<Action> pending = new Queue<Action>();
         static string deviceDir, resourcesDir;
         static XElement manifest;
@@ -115,10 +116,11 @@ namespace Android.App
             return Settle(TopActivity);
         }
 
-        /// <summary>Back: cancels the top dialog if one shows, else the top activity's OnBackPressed.</summary>
+        /// <summary>Back: returns from the other app a share opened, else cancels the top dialog if one shows, else the top activity's OnBackPressed.</summary>
         public static void Back()
         {
-            if (TopDialog != null) TopDialog.Cancel();
+            if (otherApp != null) otherApp = null;
+            else if (TopDialog != null) TopDialog.Cancel();
             else TopActivity?.OnBackPressed();
             Settle(0);
         }
@@ -206,13 +208,13 @@ namespace Android.App
         public static void Reset()
         {
             foreach (var a in stack.AsEnumerable().Reverse().ToList()) Destroy(a);
-            dialogs.Clear(); toasts.Clear(); external.Clear();
+            dialogs.Clear(); toasts.Clear(); external.Clear(); otherApp = null;
             lock (pending) pending.Clear();
             Application = null; FocusedView = null; UiContext = null;
             SharedPreferences.CloseAll();
         }
 
-        /// <summary>The top activity's visible views (type, id, text, state), the dialogs and the last toast.</summary>
+        /// <summary>The top activity's visible views (type, id, text, state), the dialogs, the last toast and the other app a share opened (until Back).</summary>
         public static string Screen()
         {
             var sb = new StringBuilder();
@@ -225,6 +227,7 @@ namespace Android.App
                 Describe(d.ContentView, sb, 1);
             }
             if (LastToast != null) sb.AppendLine("toast \"" + LastToast + "\"");
+            if (otherApp is Intent x) sb.AppendLine("sent to another app: " + x.Action + " " + x.Type + " \"" + x.GetStringExtra(Intent.ExtraText) + "\"");
             return sb.ToString();
         }
 
@@ -241,6 +244,7 @@ namespace Android.App
                 if (v is EditText e && string.IsNullOrEmpty(text) && e.Hint != null) sb.Append(" hint \"").Append(e.Hint).Append('"');
                 if (!v.Enabled) sb.Append(" (disabled)");
                 if (v is Android.Webkit.WebView w) sb.Append(' ').Append(w.Url);
+                if (v is ImageView i && i.ImageResource != 0) sb.Append(" image ").Append(ResourceTable.Name("Drawable", i.ImageResource) ?? ResourceTable.Name("Mipmap", i.ImageResource));
                 sb.AppendLine();
                 depth++;
             }
@@ -274,7 +278,7 @@ namespace Android.App
         static void LaunchNow(Intent intent, Activity caller, int requestCode, Fragment fragment)
         {
             var type = intent.Component;
-            if (type == null) { external.Add(intent); return; }
+            if (type == null) { external.Add(otherApp = intent); return; }
             if (!typeof(Activity).IsAssignableFrom(type)) throw new InvalidOperationException("ActivityNotFoundException: " + type.FullName);
             if (intent.Flags.HasFlag(ActivityFlags.ClearTask))
                 foreach (var a in stack.AsEnumerable().Reverse().ToList()) Destroy(a);

@@ -1,7 +1,7 @@
 // Stand-in for Stripe's Android card tokenizer (Stripe, and the Com.Stripe namespace the app
 // imports): a plain billing service. CreateToken checks the card as Stripe's client does and
-// answers without a network with a token whose id carries the brand, last four digits and expiry
-// ("tok_visa_4242_12_2030") for the server stand-in to read.
+// answers without a network with a token whose id carries the brand (named as Stripe names it),
+// last four digits and expiry ("tok_Visa_4242_12_2030") for the server stand-in to read.
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -53,12 +53,12 @@ namespace Stripe
 
         static string Brand(string n)
         {
-            if (n.StartsWith("4")) return "visa";
-            if (n.StartsWith("34") || n.StartsWith("37")) return "amex";
-            if (n.StartsWith("6011") || n.StartsWith("65")) return "discover";
+            if (n.StartsWith("4")) return "Visa";
+            if (n.StartsWith("34") || n.StartsWith("37")) return "American Express";
+            if (n.StartsWith("6011") || n.StartsWith("65")) return "Discover";
             int two = int.Parse(n.Substring(0, 2)), four = int.Parse(n.Substring(0, 4));
-            if (two >= 51 && two <= 55 || four >= 2221 && four <= 2720) return "mastercard";
-            return "unknown";
+            if (two >= 51 && two <= 55 || four >= 2221 && four <= 2720) return "MasterCard";
+            return "Unknown";
         }
 
         static bool Luhn(string digits)

@@ -188,10 +188,9 @@ namespace Hamper.Shared.ViewModelsV2
 
         public bool isOrderCancellable()
         {
-            // Cancellable only when the pickup is less than two hours away or already past.
-            // Example: with pickup at 3:00 PM, this is false before 1:00 PM and true from 1:00 PM
-            // on.
-            return !(order.pickup_date.AddHours(-2) >= DateTime.Now);
+            // Cancellable until two hours before the pickup, as the older CanCancelOrder.
+            // Example: with pickup at 3:00 PM, this is true up to 1:00 PM and false after.
+            return order.pickup_date.AddHours(-2) >= DateTime.Now;
         }
 
         public bool didApplyPromo() 
