@@ -23,16 +23,6 @@ namespace Hamper.Tests
             this.server = server;
         }
 
-        /// <summary>A new customer (Ann Lee, home 77003), with what <paramref name="before"/> saves, signed in on a new phone.</summary>
-        async Task<(Customer, Phone)> SignedIn(Func<Customer, Task> before = null)
-        {
-            Customer c = await server.NewCustomer();
-            if (before != null) await before(c);
-            var phone = new Phone();
-            phone.LogIn(c.email, "pw-" + c.email);
-            return (c, phone);
-        }
-
         /// <summary>Two shirts and a pants for the home address, picked up <paramref name="hours"/> from now.</summary>
         static Task Order(Customer c, double hours = 48, string promo = null) => DataProviderApi.ScheduleNewOrder(new Order
         {
@@ -52,7 +42,7 @@ namespace Hamper.Tests
         [Fact]
         public async Task HomeListsCurrentOrdersAndTheEmptyHistory()
         {
-            var (c, phone) = await SignedIn(c => Order(c));
+            var (c, phone) = await server.SignedIn(c => Order(c));
             using (phone)
             {
                 string home = phone.Screen;
@@ -66,7 +56,7 @@ namespace Hamper.Tests
         [Fact]
         public async Task ReceiptShowsTheOrderAndCloseReturnsToTheList()
         {
-            var (c, phone) = await SignedIn(c => Order(c, promo: "test"));
+            var (c, phone) = await server.SignedIn(c => Order(c, promo: "test"));
             using (phone)
             {
                 phone.Do("item list 0");
@@ -87,7 +77,7 @@ namespace Hamper.Tests
         [Fact]
         public async Task CancelledOrderMovesToHistoryAndOneDueWithinTwoHoursCannotBeCancelled()
         {
-            var (c, phone) = await SignedIn(async c => { await Order(c, hours: 1); await Order(c); });
+            var (c, phone) = await server.SignedIn(async c => { await Order(c, hours: 1); await Order(c); });
             using (phone)
             {
                 // Newest first: the order picked up in two days, then the one due in an hour.
@@ -112,7 +102,7 @@ namespace Hamper.Tests
         [Fact]
         public async Task PayWithNoCardAddsOneAndChargesItShowingTheDeclineThenPaid()
         {
-            var (c, phone) = await SignedIn(async c =>
+            var (c, phone) = await server.SignedIn(async c =>
             {
                 await Order(c);
                 lock (server.Store.Gate) OrdersOf(c).Single().statusID = 2;
@@ -148,7 +138,7 @@ namespace Hamper.Tests
         [Fact]
         public async Task AddedCardPassesTheFormsChecksAndIsSavedWithItsType()
         {
-            var (c, phone) = await SignedIn();
+            var (c, phone) = await server.SignedIn();
             using (phone)
             {
                 phone.Do("menu tvPayment", "tap btnAddPayment", "tap btnAddPayment");
@@ -170,7 +160,7 @@ namespace Hamper.Tests
         [Fact]
         public async Task OpenedCardIsDeleted()
         {
-            var (c, phone) = await SignedIn(async c =>
+            var (c, phone) = await server.SignedIn(async c =>
             {
                 await DataProviderApi.AddStripeSource(c.customerID, "tok_Visa_4242_12_2031");
                 await DataProviderApi.AddStripeSource(c.customerID, "tok_MasterCard_4444_1_2032");
@@ -192,7 +182,7 @@ namespace Hamper.Tests
         [Fact]
         public async Task ReferralLinkIsStoredForTheNextLoginAndShared()
         {
-            var (c, phone) = await SignedIn();
+            var (c, phone) = await server.SignedIn();
             using (phone)
             {
                 phone.Do("menu tvReferral", "tap shareButton");
@@ -207,7 +197,7 @@ namespace Hamper.Tests
         [Fact]
         public async Task AboutUsShowsTheAppVersion()
         {
-            var (_, phone) = await SignedIn();
+            var (_, phone) = await server.SignedIn();
             using (phone)
             {
                 phone.Do("menu tvAboutUs");
@@ -218,7 +208,7 @@ namespace Hamper.Tests
         [Fact]
         public async Task FaqAnswerOpensUnderItsQuestionAndCloses()
         {
-            var (_, phone) = await SignedIn();
+            var (_, phone) = await server.SignedIn();
             using (phone)
             {
                 phone.Do("menu tvFAQ", "item ExpandableListViewFAQ 1");
@@ -237,7 +227,7 @@ namespace Hamper.Tests
         [Fact]
         public async Task FeedbackLoadsItsPage()
         {
-            var (_, phone) = await SignedIn();
+            var (_, phone) = await server.SignedIn();
             using (phone)
             {
                 phone.Do("menu tvFeedback");
@@ -248,7 +238,7 @@ namespace Hamper.Tests
         [Fact]
         public async Task ContactUsSendsTheMessageButNotAnEmptyOne()
         {
-            var (c, phone) = await SignedIn();
+            var (c, phone) = await server.SignedIn();
             using (phone)
             {
                 phone.Do("menu tvContactUs", "tap btnSendMessage");

@@ -26,16 +26,6 @@ namespace Hamper.Tests
             this.server = server;
         }
 
-        /// <summary>A new customer (home 1 Main St, 77003) signed in on a new phone.</summary>
-        async Task<(Customer, Phone)> SignedIn(Func<Customer, Task> before = null)
-        {
-            Customer c = await server.NewCustomer();
-            if (before != null) await before(c);
-            var phone = new Phone();
-            phone.LogIn(c.email, "pw-" + c.email);
-            return (c, phone);
-        }
-
         Order OrderOf(Customer c)
         {
             lock (server.Store.Gate) return server.Store.Orders.Single(o => o.customerID == c.customerID);
@@ -46,7 +36,7 @@ namespace Hamper.Tests
         [Fact]
         public async Task PlacedOrderShowsUnderCurrentOrdersWithTheCheckoutTotal()
         {
-            var (c, phone) = await SignedIn(c => DataProviderApi.AddStripeSource(c.customerID, "tok_Visa_4242_12_2031"));
+            var (c, phone) = await server.SignedIn(c => DataProviderApi.AddStripeSource(c.customerID, "tok_Visa_4242_12_2031"));
             using (phone)
             {
                 // Wash & Fold (per lb), two shirts and pants; wash and fold; the home address; the
@@ -81,7 +71,7 @@ namespace Hamper.Tests
         [Fact]
         public async Task EditedOrderIsSavedAndItsReceiptShowsTheNewTotal()
         {
-            var (c, phone) = await SignedIn(c => DataProviderApi.ScheduleNewOrder(new Order
+            var (c, phone) = await server.SignedIn(c => DataProviderApi.ScheduleNewOrder(new Order
             {
                 customerID = c.customerID, addressIndex = 1, deliveryFee = 5.99m, isDelivery = true,
                 pickup_date = DateTime.Now.AddDays(2), dropoff_date = DateTime.Now.AddDays(4),
@@ -104,7 +94,7 @@ namespace Hamper.Tests
         [Fact]
         public async Task ProfileAndAddressesAreShownAgainAfterReloadAndRelaunch()
         {
-            var (c, phone) = await SignedIn();
+            var (c, phone) = await server.SignedIn();
             using (phone)
             {
                 phone.Do("menu tvAccount", "tap btnEditProfile", "type etPhoneNumber 12345", "tap btnSaveProfile");

@@ -69,6 +69,16 @@ namespace Hamper.Tests
             return await SignIn(email, "pw-" + email);
         }
 
+        /// <summary>A new customer (Ann Lee, home 1 Main St, 77003), with what <paramref name="before"/> saves, signed in on a new phone.</summary>
+        internal async Task<(Customer, Phone)> SignedIn(Func<Customer, Task> before = null)
+        {
+            Customer c = await NewCustomer();
+            if (before != null) await before(c);
+            var phone = new Phone();
+            phone.LogIn(c.email, "pw-" + c.email);
+            return (c, phone);
+        }
+
         /// <summary>The status and shown text of a call the server refuses.</summary>
         public static async Task<(HttpStatusCode status, string text)> Refused(Func<Task> call)
         {
