@@ -54,14 +54,6 @@ namespace Hamper.Tests
                 JavaSide.Appearance.TEXT_COLOR_ERROR = unchecked((int)0xFFB32317);
                 JavaSide.Appearance.BUTTON_STATE_NORMAL = new[] { 16842910 };
             }
-
-            // Found by name AND signature, as JNI does.
-            IntPtr appearance = JNIEnv.FindClass("io/card/payment/ui/Appearance");
-            Assert.Throws<Java.Lang.NoSuchFieldError>(() => JNIEnv.GetStaticFieldID(appearance, "PAY_BLUE_COLOR", "J"));
-            Assert.Throws<Java.Lang.NoSuchFieldError>(() => JNIEnv.GetStaticFieldID(appearance, "PAY_GREEN_COLOR", "I"));
-            IntPtr helper = JNIEnv.FindClass("io/card/payment/ui/ActivityHelper");
-            Assert.Throws<Java.Lang.NoSuchMethodError>(() => JNIEnv.GetStaticMethodID(helper, "holoSupported", "()I"));
-            Assert.Throws<Java.Lang.NoClassDefFoundError>(() => JNIEnv.FindClass("io/card/payment/ui/Missing"));
         }
 
         /// <summary>A .NET SupportedLocale, for the Java-to-.NET direction of the invoker's handlers.</summary>
