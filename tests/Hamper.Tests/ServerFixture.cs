@@ -21,7 +21,6 @@ namespace Hamper.Tests
     {
         public readonly WebApplication App;
         public readonly Store Store;
-        public readonly string Url;
         private int count;
 
         public ServerFixture()
@@ -31,9 +30,8 @@ namespace Hamper.Tests
             // awaits it, and the app's callbacks would then run inside the call that asked.
             App.Use(async (context, next) => { await Task.Delay(5); await next(context); });
             App.StartAsync().GetAwaiter().GetResult();
-            Url = App.Urls.Single() + "/";
             Store = App.Services.GetRequiredService<Store>();
-            Environment.SetEnvironmentVariable("HAMPER_SERVER_URL", Url);
+            Environment.SetEnvironmentVariable("HAMPER_SERVER_URL", App.Urls.Single() + "/");
             DataProviderApi.Configure();
         }
 

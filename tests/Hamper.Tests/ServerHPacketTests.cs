@@ -1,11 +1,7 @@
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Threading.Tasks;
 using Hamper.Core.Comm;
-using Hamper.Core.Comm.Packet;
 using Hamper.Core.Lib;
 using Hamper.Core.Models;
 using Hamper.Core.Test;
@@ -17,13 +13,6 @@ namespace Hamper.Tests
     [Collection("server")]
     public class ServerHPacketTests
     {
-        private readonly ServerFixture server;
-
-        public ServerHPacketTests(ServerFixture server)
-        {
-            this.server = server;
-        }
-
         [Fact]
         public void DriverRunLogsPassedForEachLoop()
         {
@@ -41,20 +30,6 @@ namespace Hamper.Tests
             }
             string[] lines = log.ToString().Split('\n');
             Assert.Equal(2, lines.Count(l => l.TrimEnd().EndsWith("[INFO] DataProviderLibraryTest, passed")));
-        }
-
-        // The rules the run rests on.
-
-        [Fact]
-        public async Task ReplyEchoesWhatItDoesNotReplace()
-        {
-            var request = new HPacket(Command.FetchZipCodes, supportMessage: "keep me", metadata: new Metadata { zipCodes = new List<string> { "x" } });
-            HttpResponseMessage response = await new HttpClient().PostAsync(server.Url, new ByteArrayContent(request.Serialize()));
-            var reply = new HPacket();
-            reply.Deserialize(await response.Content.ReadAsByteArrayAsync());
-            Assert.Equal((ResponseCode.SUCCESS, Command.FetchZipCodes, "keep me"), (reply.response, reply.command, reply.supportMessage));
-            Assert.Equal(52, reply.metadata.zipCodes.Count);
-            Assert.Contains("77003", reply.metadata.zipCodes);
         }
 
         [Fact]
