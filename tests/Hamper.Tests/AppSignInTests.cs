@@ -137,9 +137,7 @@ namespace Hamper.Tests
         [Fact]
         public async Task RelaunchLogsInAutomatically()
         {
-            Customer c = await server.NewCustomer();
-            var phone = new Phone();
-            phone.LogIn(c.email, "pw-" + c.email);
+            var (c, phone) = await server.SignedIn();
             using (phone = phone.Relaunch())
                 AssertHome(phone, "Ann Lee", c.email);
         }
@@ -147,9 +145,7 @@ namespace Hamper.Tests
         [Fact]
         public async Task LogOutShowsTheLandingScreenAndARelaunchStaysThere()
         {
-            Customer c = await server.NewCustomer();
-            var phone = new Phone();
-            phone.LogIn(c.email, "pw-" + c.email);
+            var (_, phone) = await server.SignedIn();
             phone.Do("tap home", "menu tvLogout");
             Assert.StartsWith("activity HamperActivity", phone.Screen);
             using (phone = phone.Relaunch())
