@@ -150,7 +150,7 @@ namespace Hamper.Tests
 
                 phone.Do("tap ok_btn", "type etCVC 1234", "tap btnAddPayment");
                 string list = phone.Screen;
-                Assert.Equal(("amex", "••• 5 (Default)"), (Regex.Match(list, "ivCreditCardType image (\\w+)").Groups[1].Value, Shown(list, "tvCardNumber")));
+                Assert.Equal(("amex", "••• 0005 (Default)"), (Regex.Match(list, "ivCreditCardType image (\\w+)").Groups[1].Value, Shown(list, "tvCardNumber")));
                 HamperStripeCard card;
                 lock (server.Store.Gate) card = server.Store.Wallet(c.customerID).cards.Single();
                 Assert.Equal(("American Express", 5, 4, 2030), (card.brand, card.last4, card.exp_month, card.exp_year));

@@ -10,6 +10,7 @@ using Hamper.Core.Util.Config;
 using Hamper.Core.Util.Exception;
 using Hamper.Core.Util.Misc;
 using Hamper.Core.Util.Validator;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -76,6 +77,14 @@ namespace Hamper.Tests
             Assert.Equal("555-0100", StringUtils.FormatPhoneNumber("555-0100"));
             Assert.Equal("7135550100", StringUtils.UnformatPhoneNumber("(713) 555 - 0100"));
             Assert.Equal("", StringUtils.UnformatPhoneNumber(""));
+        }
+
+        class Stamped { [JsonConverter(typeof(OrderStatusEnumConverter))] public OrderStatus status; }
+
+        [Fact]
+        public void OrderStatusConverterWritesAStatusOtherThanDropped()
+        {
+            Assert.Equal("{\"status\":\"PICKED_UP\"}", JsonConvert.SerializeObject(new Stamped { status = OrderStatus.PICKED_UP }));
         }
     }
 

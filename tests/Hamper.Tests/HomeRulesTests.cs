@@ -121,8 +121,8 @@ namespace Hamper.Tests
             Assert.Equal("Your card number is invalid.", Refused("4242x", "12 / 31", "123"));
             Assert.All(new[] { "13 / 31", "12 / 2031", "1231" }, expiry => Assert.Equal("Your expiration date is invalid.", Refused("4242424242424242", expiry, "123")));
             Assert.Equal("Your CVC code is invalid", Refused("4242424242424242", "12 / 31", "1a3"));
-            HamperStripeCard card = vm.buildHamperStripeCard("4242 4242-4242 4242", "12 / 31", "123", e => Assert.Fail(e));
-            Assert.Equal(("4242424242424242", 12, 31, 123), (card.number, card.exp_month, card.exp_year, card.cvc));
+            HamperStripeCard card = vm.buildHamperStripeCard("4242 4242-4242 4242", "12 / 31", "012", e => Assert.Fail(e));
+            Assert.Equal(("4242424242424242", 12, 31, "012"), (card.number, card.exp_month, card.exp_year, card.cvc));
 
             Customer c = await server.NewCustomer();
             Assert.Null(await Done((ok, err) => vm.LoadStripeCustomer(c.customerID, ok, err)));

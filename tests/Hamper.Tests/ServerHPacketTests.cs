@@ -30,6 +30,7 @@ namespace Hamper.Tests
             }
             string[] lines = log.ToString().Split('\n');
             Assert.Equal(2, lines.Count(l => l.TrimEnd().EndsWith("[INFO] DataProviderLibraryTest, passed")));
+            Assert.DoesNotContain("\"password\"", log.ToString());
         }
 
         [Fact]

@@ -21,6 +21,9 @@ namespace Hamper.Core.Util
                 case OrderStatus.DROPPED:
                     writer.WriteValue("DROPPED");
                     break;
+                default:
+                    writer.WriteValue(stat.ToString());
+                    break;
             }
         }
 

@@ -69,10 +69,10 @@ namespace Hamper.Core.Comm.Packet
             using (var writer = new BinaryWriter(stream))
             {
                 // Null fields are left out, so unset parts of the request never appear in the
-                // JSON. The whole JSON is logged at Info level, ciphertext included.
+                // JSON. Only the command is logged, so no credentials or tokens reach the log.
                 string jsonSerialized = JsonConvert.SerializeObject(this, new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore });
 
-                Logger.Instance.Info(jsonSerialized, this.GetType().Name);
+                Logger.Instance.Info("sending " + command, this.GetType().Name);
 
                 // BinaryWriter writes a 7-bit-encoded length prefix, then the UTF-8 bytes. For
                 // example, a 300-byte JSON string starts with 0xAC 0x02. Deserialize expects the

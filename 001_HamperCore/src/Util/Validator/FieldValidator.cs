@@ -10,8 +10,7 @@ namespace Hamper.Core.Util.Validator
 	{
         #region constants
         /// <summary>
-        /// The pattern has no anchors, so an address anywhere in the string passes. It has no
-        /// IgnoreCase option, so only lowercase letters match.
+        /// ValidateEmail anchors the pattern to the whole string and ignores case.
         /// </summary>
         private const string email_regex = @"[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?";
         #endregion
@@ -37,8 +36,8 @@ namespace Hamper.Core.Util.Validator
         }
 
         /// <summary>
-        /// Null is rejected and empty is allowed. Any other value must contain a match for
-        /// email_regex.
+        /// Null is rejected and empty is allowed. Any other value must match email_regex as a
+        /// whole.
         /// </summary>
         public static void ValidateEmail(string email)
         {
@@ -52,7 +51,7 @@ namespace Hamper.Core.Util.Validator
             }
             else
             {
-                Regex reg = new Regex(email_regex);
+                Regex reg = new Regex("^" + email_regex + "$", RegexOptions.IgnoreCase);
                 Match mat = reg.Match(email);
                 if (!mat.Success)
                 {

@@ -99,7 +99,7 @@ namespace Hamper.Client.Api
         {
             try
             {
-                DataProviderApi.authToken = JsonConvert.DeserializeObject<AuthToken>(authToken);
+                DataProviderApi.authToken = JsonConvert.DeserializeObject<AuthToken>(authToken) ?? DataProviderApi.authToken;
             }
             catch (System.Exception)
             {
@@ -793,7 +793,7 @@ namespace Hamper.Client.Api
 
 
             // The customer id and the code are placed directly in the query string.
-            var request = new HttpRequestMessage(HttpMethod.Get, string.Format("api/promo/validate?customerID={0}&code={1}", customerID, code));
+            var request = new HttpRequestMessage(HttpMethod.Get, string.Format("api/promo/validate?customerID={0}&code={1}", customerID, Uri.EscapeDataString(code)));
             request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", authToken.access_token);
 
             response = await client.SendAsync(request);
@@ -1153,7 +1153,7 @@ namespace Hamper.Client.Api
             HttpResponseMessage response = null;
 
             // Both values go in the query string of a PUT request that has no body.
-            var request = new HttpRequestMessage(HttpMethod.Put, string.Format("api/customer/UpdateReferralLink?customerID={0}&referralUrlAlias={1}", customerID, referralUrlAlias));
+            var request = new HttpRequestMessage(HttpMethod.Put, string.Format("api/customer/UpdateReferralLink?customerID={0}&referralUrlAlias={1}", customerID, Uri.EscapeDataString(referralUrlAlias)));
             request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", authToken.access_token);
 
             response = await client.SendAsync(request);

@@ -29,8 +29,8 @@ namespace Hamper.Web.Models {
 			// Masked prefix; only the last four digits are shown.
 			string firstFour = "••• ";
 
-			// last4 is an int, so leading zeros are lost: 0042 shows as "••• 42".
-			return firstFour + last4.ToString();
+			// last4 is an int, so it is padded back to four digits: 42 shows as "••• 0042".
+			return firstFour + last4.ToString("D4");
 		}
 
 		public string getBrand() {
@@ -75,8 +75,7 @@ namespace Hamper.Web.Models {
 			card.Add("number", this.number);
 			card.Add("exp_month", this.exp_month.ToString());
 			card.Add("exp_year", this.exp_year.ToString());
-			// cvc is an int, so a code such as 012 serializes as "12".
-			card.Add("cvc", this.cvc.ToString());
+			card.Add("cvc", this.cvc);
 
 			return JsonConvert.SerializeObject(card);
 		}
@@ -88,6 +87,6 @@ namespace Hamper.Web.Models {
 		public int last4 { get; set; }
 		public int exp_month { get; set; }
 		public int exp_year { get; set; }
-		public int cvc { get; set; }
+		public string cvc { get; set; }
 	}
 }

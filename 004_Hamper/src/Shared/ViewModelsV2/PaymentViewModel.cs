@@ -162,8 +162,9 @@ namespace Hamper.Shared.ViewModelsV2
             // CVC
             try
             {
-                // The CVC is stored as an int, so a leading zero is lost: "012" becomes 12.
-                card.cvc = System.Convert.ToInt32(cvc);
+                // Parsed only to reject non-digits; the text is kept, so "012" keeps its zero.
+                var convertedCvc = System.Convert.ToInt32(cvc);
+                card.cvc = cvc;
             }
             catch (Exception)
             {
