@@ -370,22 +370,23 @@ namespace Hamper.Shared.ViewModels
 			// A JSON round trip gives a separate copy of the customer, so the fields set below can
 			// be rolled back by restoring this snapshot when validation fails.
 			var originalCustomer = JsonConvert.DeserializeObject <Customer> (JsonConvert.SerializeObject (customer));
+			var tmpCustomer = JsonConvert.DeserializeObject <Customer> (JsonConvert.SerializeObject (customer));
 			try { 
                 if (String.IsNullOrEmpty(phone))
                 {
                     customer.first_name = first;
                     customer.last_name = last;
-                    originalCustomer.first_name = first;
-                    originalCustomer.last_name = last;
+                    tmpCustomer.first_name = first;
+                    tmpCustomer.last_name = last;
                 }
                 else {
                     customer.first_name = first;
                     customer.last_name = last;
                     customer.phone_number = phone;
 
-                    originalCustomer.first_name = first;
-                    originalCustomer.last_name = last;
-                    originalCustomer.phone_number = phone;
+                    tmpCustomer.first_name = first;
+                    tmpCustomer.last_name = last;
+                    tmpCustomer.phone_number = phone;
                 }
 			} catch (HamperInvalidInputException ex) {
 				switch (ex.response) {
@@ -420,11 +421,11 @@ namespace Hamper.Shared.ViewModels
 			if (AppConfig.USE_DATAPROVIDER_BACKEND) {
 				// Orders are cleared on the copy sent to the server, so the update carries only
 				// profile fields and the in-memory order list stays as it is.
-				originalCustomer.order = null;
-				originalCustomer.orderList = null;
+				tmpCustomer.order = null;
+				tmpCustomer.orderList = null;
 
-				ResponseCode response = DataProvider.UpdateCustomer (ref originalCustomer, null, false);
-				// Response codes not listed here still fall through to return true.
+				ResponseCode response = DataProvider.UpdateCustomer (ref tmpCustomer, null, false);
+				// Response codes not listed here restore the snapshot and return false.
 				switch (response) {
 				case ResponseCode.CUSTOMER_NOT_FOUND:
 					uiDelegate.ShowErrorDialogAction ("Login Error", "Invalid email or password. Please try again");
@@ -435,6 +436,9 @@ namespace Hamper.Shared.ViewModels
 				case ResponseCode.SUCCESS:
 					uiDelegate.OnSuccessLoginAction ();
 					break;
+				default:
+					customer = JsonConvert.DeserializeObject <Customer> (JsonConvert.SerializeObject (originalCustomer));
+					return false;
 				}
 			}	
 			return true;
