@@ -189,6 +189,37 @@ namespace Hamper.Tests
         }
 
         [Fact]
+        public void SlotsFollowTheConfiguredHours()
+        {
+            var picker = new DateTimePickerViewModel(ui);
+            // The clock reads 3 AM, before the start hour, whenever the test runs.
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            int offset = (3 - DateTime.UtcNow.Hour + 36) % 24 - 12;
+            Environment.SetEnvironmentVariable("TZ", "Etc/GMT" + (offset > 0 ? "-" : "+") + Math.Abs(offset));
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                // 8 to 19 in one-hour windows: all eleven are still open today.
+                picker.deliveryServiceTimes = new DeliveryServiceTime { pickup_start_hour = 8, pickup_end_hour = 19, pickup_window_duration = 1 };
+                picker.SetPickUpDateTime();
+                Assert.Equal(11, picker.GetPickUpTimes().Count);
+
+                // 10 to 18 in two-hour windows: a slot picked on a later day is stored as the window shown.
+                picker.deliveryServiceTimes = new DeliveryServiceTime { pickup_start_hour = 10, pickup_end_hour = 18, pickup_window_duration = 2 };
+                picker.SetPickUpDateTime();
+                picker.SetPickUpDateTime_notCurrentDate("2026-12-16", 1);
+                picker.SetDropOffDateTime("2026-12-18", 1);
+                Assert.Equal((new DateTime(2026, 12, 16, 12, 0, 0), new DateTime(2026, 12, 18, 12, 0, 0)), (picker.PickUpDate, picker.DropOffDate));
+                Assert.StartsWith("\t" + picker.DropOffDate.ToString("t").Replace(":00", "") + " - ", picker.GetDropOffTimes()[1]);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
+        [Fact]
         public void DropOffSlotsFollowThePickup()
         {
             var picker = new DateTimePickerViewModel(ui);

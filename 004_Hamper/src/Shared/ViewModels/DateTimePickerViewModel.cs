@@ -52,9 +52,9 @@ namespace Hamper.Shared.ViewModels
 
         public void SetPickUpDateTime_notCurrentDate(string date, int timeSlotValue)
         {
-            // Treats the slot index as hours after 8 AM, which matches DailyTimes but ignores the
-            // configured start hour and window length.
-            double hoursToAdd = 8 + timeSlotValue;
+            // Each step of the slot index moves by one window length from pickup_start_hour, as in
+            // the full list of time slots.
+            double hoursToAdd = deliveryServiceTimes.pickup_start_hour + timeSlotValue * deliveryServiceTimes.pickup_window_duration;
 
             this.isPickUpDateSelected = true;
             this.PickUpDate = Convert.ToDateTime(date).AddHours(hoursToAdd);
@@ -83,9 +83,9 @@ namespace Hamper.Shared.ViewModels
 
         public void SetDropOffDateTime(string date, int timeSlotValue)
         {
-            // The same fixed 8 AM base as the pickup overload; index 0 means 8 AM on the chosen
-            // date.
-            double hoursToAdd = 8 + timeSlotValue;
+            // The same base and step as the pickup overloads; index 0 means pickup_start_hour on
+            // the chosen date.
+            double hoursToAdd = deliveryServiceTimes.pickup_start_hour + timeSlotValue * deliveryServiceTimes.pickup_window_duration;
 
             this.isDropOffDateSelected = true;
             this.DropOffDate = Convert.ToDateTime(date).AddHours(hoursToAdd);
@@ -261,8 +261,8 @@ namespace Hamper.Shared.ViewModels
         {
             if (deliveryServiceTimes == null) return 0;
             var hourDiff = GetRoundedEndTime() - GetRoundedStartTime();
-            // When the rounded hour span is odd, it is rounded up by one before dividing.
-            if (hourDiff % 2 != 0)
+            // A rounded hour span that is not a whole number of windows is rounded up by one first.
+            if (hourDiff % deliveryServiceTimes.pickup_window_duration != 0)
                 return (hourDiff + 1) / deliveryServiceTimes.pickup_window_duration;
             return hourDiff / deliveryServiceTimes.pickup_window_duration;
         }
