@@ -80,6 +80,21 @@ namespace Hamper.Tests
             Assert.Equal(("Anna", "Leigh", "7135550101"), (c.first_name, c.last_name, c.phone_number));
             Assert.Equal(("22 Elm St", "4B", "77005"), (c.street_address_1, c.suite_1, c.zip_1));
             Assert.False(account.IsCustomerDifferent("Anna", "Leigh", "(713) 555 - 0101"));
+
+            // An edit that fails keeps the saved name: an empty field, or a server that cannot be reached.
+            Assert.False(account.UpdateCustomer("", "Leigh", ""));
+            Assert.Equal(("Anna Leigh", "Edit Account Failed: Please fill out all required fields"), (account.getCustomerName(), said.Last()));
+            string url = Environment.GetEnvironmentVariable("HAMPER_SERVER_URL");
+            Environment.SetEnvironmentVariable("HAMPER_SERVER_URL", "http://127.0.0.1:1/");
+            try
+            {
+                Assert.False(account.UpdateCustomer("Ann", "Lee", ""));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HAMPER_SERVER_URL", url);
+            }
+            Assert.Equal("Anna Leigh", account.getCustomerName());
             Assert.False(account.IsAddressDifferent("22 Elm St", "4B", "77005"));
             Assert.True(account.IsAddressDifferent("22 Elm St", "4B", "77006"));
 
@@ -171,6 +186,37 @@ namespace Hamper.Tests
             Assert.False(account.CanCancelOrder(null));
             Assert.True(account.CanCancelOrder(new Order { pickup_date = DateTime.Now.AddHours(2).AddMinutes(1) }));
             Assert.False(account.CanCancelOrder(new Order { pickup_date = DateTime.Now.AddHours(2).AddMinutes(-1) }));
+        }
+
+        [Fact]
+        public void SlotsFollowTheConfiguredHours()
+        {
+            var picker = new DateTimePickerViewModel(ui);
+            // The clock reads 3 AM, before the start hour, whenever the test runs.
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            int offset = (3 - DateTime.UtcNow.Hour + 36) % 24 - 12;
+            Environment.SetEnvironmentVariable("TZ", "Etc/GMT" + (offset > 0 ? "-" : "+") + Math.Abs(offset));
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                // 8 to 19 in one-hour windows: all eleven are still open today.
+                picker.deliveryServiceTimes = new DeliveryServiceTime { pickup_start_hour = 8, pickup_end_hour = 19, pickup_window_duration = 1 };
+                picker.SetPickUpDateTime();
+                Assert.Equal(11, picker.GetPickUpTimes().Count);
+
+                // 10 to 18 in two-hour windows: a slot picked on a later day is stored as the window shown.
+                picker.deliveryServiceTimes = new DeliveryServiceTime { pickup_start_hour = 10, pickup_end_hour = 18, pickup_window_duration = 2 };
+                picker.SetPickUpDateTime();
+                picker.SetPickUpDateTime_notCurrentDate("2026-12-16", 1);
+                picker.SetDropOffDateTime("2026-12-18", 1);
+                Assert.Equal((new DateTime(2026, 12, 16, 12, 0, 0), new DateTime(2026, 12, 18, 12, 0, 0)), (picker.PickUpDate, picker.DropOffDate));
+                Assert.StartsWith("\t" + picker.DropOffDate.ToString("t").Replace(":00", "") + " - ", picker.GetDropOffTimes()[1]);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
         }
 
         [Fact]
