@@ -225,6 +225,10 @@ namespace Hamper.Tests
             var picker = new DateTimePickerViewModel(ui);
             picker.SetDropOffDateTime("2026-06-12", 9);
             Assert.Equal(new DateTime(2026, 6, 12, 17, 0, 0), picker.DropOffDate);
+            // A January date listed in late December is next year's.
+            DateTime newYear = new DateTime(DateTime.Today.Year + 1, 1, 1);
+            picker.SetDropOffDateTime(newYear.ToString("ddd MMM d"), 0);
+            Assert.Equal(newYear.AddHours(8), picker.DropOffDate);
 
             // Drop-off starts the next day, two after a Saturday and three for comforters, in the
             // 16:00 to 20:00 windows.

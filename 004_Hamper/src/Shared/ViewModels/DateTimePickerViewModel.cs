@@ -57,7 +57,7 @@ namespace Hamper.Shared.ViewModels
             double hoursToAdd = deliveryServiceTimes.pickup_start_hour + timeSlotValue * deliveryServiceTimes.pickup_window_duration;
 
             this.isPickUpDateSelected = true;
-            this.PickUpDate = Convert.ToDateTime(date).AddHours(hoursToAdd);
+            this.PickUpDate = ToDate(date).AddHours(hoursToAdd);
         }
 
         public void SetPickUpDateTime(string date, int timeSlotValue)
@@ -76,7 +76,7 @@ namespace Hamper.Shared.ViewModels
             var hoursToAdd = timeSlotValue * deliveryServiceTimes.pickup_window_duration;
 
             isPickUpDateSelected = true;
-            var selectedDateTime = Convert.ToDateTime(date);
+            var selectedDateTime = ToDate(date);
             selectedDateTime = selectedDateTime.AddHours(deliveryServiceTimes.pickup_start_hour);
             this.PickUpDate = selectedDateTime.AddHours(hoursToAdd);
         }
@@ -88,7 +88,24 @@ namespace Hamper.Shared.ViewModels
             double hoursToAdd = deliveryServiceTimes.pickup_start_hour + timeSlotValue * deliveryServiceTimes.pickup_window_duration;
 
             this.isDropOffDateSelected = true;
-            this.DropOffDate = Convert.ToDateTime(date).AddHours(hoursToAdd);
+            this.DropOffDate = ToDate(date).AddHours(hoursToAdd);
+        }
+
+        /// <summary>
+        /// The listed dates ("ddd MMM d") carry no year, so they are read in the current year; a
+        /// weekday that does not fit it, as for January dates listed in late December, means the
+        /// next year.
+        /// </summary>
+        private static DateTime ToDate(string date)
+        {
+            try
+            {
+                return Convert.ToDateTime(date);
+            }
+            catch (FormatException)
+            {
+                return Convert.ToDateTime(date + " " + (DateTime.Today.Year + 1));
+            }
         }
        
         #region Set Pick Up Date and Time
