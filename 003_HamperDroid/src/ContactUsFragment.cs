@@ -50,8 +50,6 @@ namespace Hamper.Droid
 		protected void OnContactUsErrorCallback (string errorMessage)
 		{
 			errorDialog.ShowErrorDialog (this.Activity, errorMessage);
-			// The typed message is cleared on failure as well as on success.
-			etMessage.Text = "";
 			this.DismissProgressDialog ();
 		}
 	}

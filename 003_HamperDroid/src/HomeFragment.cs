@@ -17,8 +17,8 @@ namespace Hamper.Droid
     public class HomeFragment : BaseFragment
     {
         /// <summary>
-        /// The list type that the load callbacks render. It must be set before a load starts,
-        /// because OnSuccessOrderLoad reads it rather than taking a parameter.
+        /// The list type that the load callbacks render. It must be set before a load starts;
+        /// OnSuccessOrderLoad renders nothing for a load of another type.
         /// </summary>
         private OrderListType currentOrderListRendered;
 
@@ -54,9 +54,9 @@ namespace Hamper.Droid
             // Render initial data loading state
             RenderLoadingDataState();
             // The progress dialog is shown only on this first load. The click handlers below start
-            // loads without showing it, but OnSuccessOrderLoad still dismisses it.
+            // loads without showing it, but the load callbacks still dismiss it.
             ShowProgressDialog("");
-            vmController.orderViewModel.GetCurrentOrders(OnSuccessOrderLoad, OnErrorOrderLoad);
+            vmController.orderViewModel.GetCurrentOrders(() => OnSuccessOrderLoad(OrderListType.CURRENT_ORDERS), OnErrorOrderLoad);
 
             return view;
         }
@@ -72,11 +72,10 @@ namespace Hamper.Droid
         /// </summary>
         private void LoadCurrentOrdersClick(object sender, EventArgs e)
         {
-            // This sets currentOrderListRendered before the request, so whichever callback arrives
-            // renders the current list. A later click changes which list a pending callback
-            // renders.
+            // This sets currentOrderListRendered before the request, so its callback renders the
+            // current list. After a later click to history, that callback renders nothing.
             RenderTitleState(OrderListType.CURRENT_ORDERS);
-            vmController.orderViewModel.GetCurrentOrders(OnSuccessOrderLoad, OnErrorOrderLoad);
+            vmController.orderViewModel.GetCurrentOrders(() => OnSuccessOrderLoad(OrderListType.CURRENT_ORDERS), OnErrorOrderLoad);
             RenderLoadingDataState();
 
         }
@@ -93,7 +92,7 @@ namespace Hamper.Droid
             // This sets the history type first so that the callback reads HISTORY_ORDERS when it
             // runs.
             RenderTitleState(OrderListType.HISTORY_ORDERS);
-            vmController.orderViewModel.GetHistoryOrders(OnSuccessOrderLoad, OnErrorOrderLoad);
+            vmController.orderViewModel.GetHistoryOrders(() => OnSuccessOrderLoad(OrderListType.HISTORY_ORDERS), OnErrorOrderLoad);
             RenderLoadingDataState();
         }
 
@@ -185,8 +184,12 @@ namespace Hamper.Droid
         /// are empty renders the circumstance case into the specific
         /// empty state screen.
         /// </summary>
-        protected void OnSuccessOrderLoad()
+        protected void OnSuccessOrderLoad(OrderListType loadedType)
         {
+            // A load for the list no longer selected is stale; the selected list's load renders.
+            if (loadedType != currentOrderListRendered)
+                return;
+
             // An empty list for either type, or an unrecognised type, falls through to the empty
             // state.
             if ((int)currentOrderListRendered == (int)OrderListType.CURRENT_ORDERS
@@ -218,6 +221,7 @@ namespace Hamper.Droid
             // On error, the list is still rendered from whatever the view model currently holds
             // for this type, and then the message is shown over it.
             RenderPopulatedDataState(currentOrderListRendered);
+            this.DismissProgressDialog();
             errorDialog.ShowErrorDialog(this.Activity, errorMessage);
         }
     }

@@ -39,6 +39,23 @@ namespace Hamper.Tests
 
         static string Shown(string screen, string id) => Regex.Match(screen, id + " \"([^\"]*)\"").Groups[1].Value;
 
+        /// <summary>Acts out the commands with the server out of reach, as with no network.</summary>
+        static void Offline(Phone phone, params string[] lines)
+        {
+            string url = Environment.GetEnvironmentVariable("HAMPER_SERVER_URL");
+            Environment.SetEnvironmentVariable("HAMPER_SERVER_URL", "http://127.0.0.1:1/");
+            DataProviderApi.Configure();
+            try
+            {
+                phone.Do(lines);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HAMPER_SERVER_URL", url);
+                DataProviderApi.Configure();
+            }
+        }
+
         [Fact]
         public async Task HomeListsCurrentOrdersAndTheEmptyHistory()
         {
@@ -50,6 +67,19 @@ namespace Hamper.Tests
 
                 phone.Do("tap historyBtn");
                 Assert.Equal("You have no\\nprevious orders.", Shown(phone.Screen, "tvEmptyCurrentOrder"));
+            }
+        }
+
+        [Fact]
+        public async Task HomeWhoseOrdersFailToLoadShowsTheErrorUnblocked()
+        {
+            // The server fails on the list: it cannot read the order's garments.
+            var (_, phone) = await server.SignedIn(async c => { await Order(c); lock (server.Store.Gate) OrdersOf(c).Single().GarmentInfo = null; });
+            using (phone)
+            {
+                string home = phone.Screen;
+                Assert.Equal("Oops, something went wrong", Shown(home, "tv_content"));
+                Assert.DoesNotContain("ProgressDialog", home);
             }
         }
 
@@ -83,7 +113,12 @@ namespace Hamper.Tests
                 // Newest first: the order picked up in two days, then the one due in an hour.
                 phone.Do("item list 0", "tap cancelOrderButton");
                 Assert.Equal("Are you sure you would like to cancel this order?", Shown(phone.Screen, "tvMessage"));
-                phone.Do("tap btnOk");
+                Offline(phone, "tap btnOk");
+                string failed = phone.Screen;
+                Assert.Equal("Request Timed Out", Shown(failed, "tv_content"));
+                Assert.DoesNotContain("ProgressDialog", failed);
+
+                phone.Do("tap ok_btn", "tap cancelOrderButton", "tap btnOk");
 
                 Order[] orders = OrdersOf(c);
                 Assert.Equal((0, 8), (orders[0].statusID, orders[1].statusID));
@@ -244,7 +279,11 @@ namespace Hamper.Tests
                 phone.Do("menu tvContactUs", "tap btnSendMessage");
                 Assert.DoesNotContain("dialog", phone.Screen);
 
-                phone.Do("type etMessage Please ring twice", "tap btnSendMessage");
+                phone.Do("type etMessage Please ring twice");
+                Offline(phone, "tap btnSendMessage");
+                Assert.Equal(("Request Timed Out", "Please ring twice"), (Shown(phone.Screen, "tv_content"), Shown(phone.Screen, "etMessage")));
+
+                phone.Do("tap ok_btn", "tap btnSendMessage");
                 Assert.StartsWith("Your message has been sent.", Shown(phone.Screen, "tv_content"));
                 lock (server.Store.Gate) Assert.Equal(c.email + ": Please ring twice", server.Store.SupportMessages.Last());
             }
