@@ -34,6 +34,14 @@ namespace Hamper.Droid
         /// into the adapter, so later assignments are not seen.
         /// </summary>
         public EventHandler<string> ActionSelectedClicked;
+        /// <summary>
+        /// The system recreates the fragment through this constructor. The texts, actions and
+        /// handler live only in fields, so the recreated dialog lists no actions.
+        /// </summary>
+        public ActionDialogFragment() : this(null, null, null, new List<string>())
+        {
+        }
+
         public ActionDialogFragment(string title, string subtitle, string buttonText, List<string> actions)
         {
             this.title = title;

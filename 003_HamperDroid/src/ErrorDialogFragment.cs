@@ -27,9 +27,13 @@ namespace Hamper.Droid
         public event EventHandler OkFrameClicked;
 
         /// <summary>
-        /// Title and message live only in fields, not Arguments, so a fragment the system recreates
-        /// through the default constructor gets none of them.
+        /// The system recreates the fragment through this constructor. Title and message live only
+        /// in fields, not Arguments, so the recreated dialog shows neither.
         /// </summary>
+        public ErrorDialogFragment()
+        {
+        }
+
         public ErrorDialogFragment(string t, string m)
         {
             title = t;

@@ -86,6 +86,14 @@ namespace Hamper.Droid
             this.orderList = orderList;
         }
 
+        /// <summary>
+        /// The system recreates the fragment through this constructor, with no order list and so
+        /// no cards.
+        /// </summary>
+        public OrderListFragment()
+        {
+        }
+
         public override void OnActivityCreated(Bundle savedInstanceState)
         {
             base.OnActivityCreated(savedInstanceState);

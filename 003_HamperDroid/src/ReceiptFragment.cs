@@ -48,9 +48,13 @@ namespace Hamper.Droid
         private OKCancelDialogFragment cancelOrderDialog;
 
         /// <summary>
-        /// The order and list type are kept only in fields, so a fragment recreated by the system
-        /// through a no-argument constructor would not have them.
+        /// The system recreates the fragment through this constructor. The order and list type are
+        /// kept only in fields, so a recreated receipt has no order to fetch and stays hidden.
         /// </summary>
+        public ReceiptFragment()
+        {
+        }
+
         public ReceiptFragment(OrderInfo orderInfo, OrderListType orderType)
         {
             this.orderInfo = orderInfo;
@@ -64,6 +68,8 @@ namespace Hamper.Droid
             // Must run before OnCreateView, which copies pickUpText and dropOffText into the
             // labels. For list types other than the two handled, both stay null.
             SetOrderTypeVars();
+            if (orderInfo == null)
+                return;
             ShowProgressDialog("");
             // The history flag selects which order list the details are fetched from; the success
             // callback fills the views, so it assumes the view exists by the time the fetch
@@ -203,12 +209,13 @@ namespace Hamper.Droid
         }
 
         /// <summary>
-        /// Payment is attempted only for Confirmed orders; other statuses do nothing. A zero or
-        /// negative total is marked paid without any charge.
+        /// Payment is attempted only for picked-up orders and those out for delivery; other
+        /// statuses do nothing. A zero or negative total is marked paid without any charge.
         /// </summary>
         private void Checkout()
         {
-            if (vmController.orderViewModel.getOrderStatusAsEnum() == OrderStatus.PICKED_UP)
+            OrderStatus status = vmController.orderViewModel.getOrderStatusAsEnum();
+            if (status == OrderStatus.PICKED_UP || status == OrderStatus.OUT_FOR_DELIVERY)
             {
                 if (vmController.orderViewModel.getOrderTotal() <= 0.00m)
                 {
@@ -302,6 +309,7 @@ namespace Hamper.Droid
                     break;
                 case OrderStatus.OUT_FOR_DELIVERY:
                     editOrderButton.SetBackgroundResource(Resource.Drawable.buttonWithRoundedCorners);
+                    editOrderButton.Text = "Pay";
                     EnableEditPayButton(!vmController.orderViewModel.hasPaid());
                     break;
                 case OrderStatus.CANCELLED:
