@@ -26,6 +26,12 @@ namespace Hamper.Droid
         private Button btnOffice;
         private Button btnReset;
 
+        /// <summary>
+        /// The address buttons' handlers for the card now shown; the next card's handlers replace
+        /// them.
+        /// </summary>
+        private EventHandler homeClick, officeClick;
+
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             // Inflate the layout for this fragment
@@ -110,14 +116,14 @@ namespace Hamper.Droid
             frag.Arguments = myBundle;
             frag.EditClicked += ShowEditAddressCard;
 
-            // These handlers are added on every call and never removed. After several edits, one
-            // click runs the handler of every card created so far.
-            this.btnHome.Click += (sender, e) => {
+            this.btnHome.Click -= homeClick;
+            this.btnHome.Click += homeClick = (sender, e) => {
                 this.AddressSwitchControl(1);
                 frag.PopulateAddressCard(1);
             };
 
-            this.btnOffice.Click += (sender, e) => { 
+            this.btnOffice.Click -= officeClick;
+            this.btnOffice.Click += officeClick = (sender, e) => { 
                 this.AddressSwitchControl(2);
                 frag.PopulateAddressCard(2);
             };
@@ -144,12 +150,14 @@ namespace Hamper.Droid
             });
             frag.Arguments = myBundle;
 
-            this.btnHome.Click += (a, c) => {
+            this.btnHome.Click -= homeClick;
+            this.btnHome.Click += homeClick = (a, c) => {
                 this.AddressSwitchControl(1);
                 frag.PopulateAddressCard(1);
             };
 
-            this.btnOffice.Click += (a, c) => {
+            this.btnOffice.Click -= officeClick;
+            this.btnOffice.Click += officeClick = (a, c) => {
                 this.AddressSwitchControl(2);
                 frag.PopulateAddressCard(2);
             };

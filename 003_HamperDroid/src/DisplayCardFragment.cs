@@ -67,8 +67,8 @@ namespace Hamper.Droid
         }
 
         /// <summary>
-        /// Shows address 1 (home) or 2 (office). The account screen calls it on cards it has
-        /// replaced too, and before a card's view exists; then the index is kept for OnCreateView.
+        /// Shows address 1 (home) or 2 (office). The account screen may call it before the card's
+        /// view exists; then the index is kept for OnCreateView.
         /// </summary>
         public void PopulateAddressCard(int addressIndex)
         {

@@ -52,8 +52,8 @@ namespace Hamper.Droid
 
         /// <summary>
         /// Fills the fields with address 1 (home) or 2 (office), which a save then changes. The
-        /// account screen calls it on cards it has replaced too, and before a card's view exists;
-        /// then the index is kept for OnCreateView.
+        /// account screen may call it before the card's view exists; then the index is kept for
+        /// OnCreateView.
         /// </summary>
         public void PopulateAddressCard(int addressIndex)
         {

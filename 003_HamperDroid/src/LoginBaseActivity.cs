@@ -59,8 +59,8 @@ namespace Hamper.Droid
             // already exist or this line throws.
             vmController.customerViewModel.setPassword(AccessToken.CurrentAccessToken.Token);
             vmController.customerViewModel.FacebookLogin(loginUIDelegate);
-            SetPreferenceString(vmController.customerViewModel.didFacebookLogin().ToString(),
-                                        "didFacebookLogin");
+            SetPreferenceString("didFacebookLogin",
+                                        vmController.customerViewModel.didFacebookLogin().ToString());
         }
 
         protected void Login(LoginUIDelegate loginUIDelegate)

@@ -22,8 +22,8 @@ namespace Hamper.Droid
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
-            // Both requests refresh the labels when they finish; these callbacks can arrive before
-            // OnCreateView has set the views, in which case UpdateReferralUI touches null fields.
+            // Both requests refresh the labels when they finish. A cached answer comes before
+            // OnCreateView has set the views; OnResume then shows it.
             vmController.branchViewModel.GetBranchCredits(() =>
             {
                 UpdateReferralUI();
@@ -70,6 +70,8 @@ namespace Hamper.Droid
 
         void UpdateReferralUI()
         {
+            if (branchReferralAliasTextView == null)
+                return;
             branchReferralAliasTextView.Text = vmController.branchViewModel.getBranchReferralLinkForUI();
             // The amount is treated as whole dollars: 15 is shown as "$15.00".
             hamperCreditsTextView.Text = "$" + vmController.branchViewModel.getBranchCreditAmount() + ".00";
