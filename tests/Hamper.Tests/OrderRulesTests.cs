@@ -113,6 +113,20 @@ namespace Hamper.Tests
         }
 
         [Fact]
+        public async Task AnOrderPlacedWithReferralCreditReportsTheServersRefusal()
+        {
+            await LoadMetadata();
+            GarmentInfo shirt = Garment(1, 2.5);
+            order.addGarmentInOrder(ref shirt);
+            order.setPickupDate(DateTime.Today.AddDays(3));
+            order.setDropoffDate(DateTime.Today.AddDays(1));
+            order.setBranchCreditAmount(3);
+            string reported = null;
+            await order.ScheduleNewOrder(() => reported = "placed", e => reported = e);
+            Assert.Equal("The drop-off must come after the pick-up", reported);
+        }
+
+        [Fact]
         public void GarmentsAreCountedOncePerAddAndRemovedOnlyWhileInTheOrder()
         {
             GarmentInfo shirt = Garment(1, 2.5), sameShirt = Garment(1, 2.5), comforter = Garment(25, 25), leather = Garment(34, 35);

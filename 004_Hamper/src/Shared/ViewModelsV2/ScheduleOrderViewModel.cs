@@ -41,8 +41,8 @@ namespace Hamper.Shared.ViewModelsV2
             {
                 HttpStatusCode errorCode = ex.HttpResponse.StatusCode;
                 // A bad request carries the server's reason as a quoted JSON string, which is
-                // shown without the quotes; other status codes other than unauthorized get no
-                // callback.
+                // shown without the quotes; other status codes other than unauthorized get the
+                // generic error.
                 if (errorCode == HttpStatusCode.BadRequest)
                 {
                     OnErrorDataLoad(ex.HttpResponse.Content.ReadAsStringAsync().Result.Replace("\"", ""), null);
@@ -51,6 +51,10 @@ namespace Hamper.Shared.ViewModelsV2
                 {
                     uiDelegate.OnUnauthorizedSignOut?.Invoke();
                     return;
+                }
+                else
+                {
+                    OnErrorDataLoad("Uh-oh.. There was an issue loading order details", "Something on our end went wrong.");
                 }
             }
             catch (TaskCanceledException ex)
@@ -74,15 +78,17 @@ namespace Hamper.Shared.ViewModelsV2
                 if (isUsingBranchCredit())
                 {
                     // When credit is used, the order is placed inside the redeem callback after
-                    // the credit moves onto the order; that call is not awaited, so its failures
-                    // do not reach the catch blocks here.
+                    // the credit moves onto the order; that call is awaited here once the
+                    // callback has run, so its failures reach the catch blocks here.
+                    var placing = new TaskCompletionSource<Task>();
                     await branchViewModel.RedeemBranchCredits(() => {
                         int redeemAmount = branchViewModel.getBranchCreditAmount();
                         setBranchCreditAmount(redeemAmount);
                         // The branch balance is zeroed locally once it is moved onto the order.
                         branchViewModel.setBranchCreditAmount(0);
-                        ActuallyScheduleOrder(OnSuccessDataload);
+                        placing.TrySetResult(ActuallyScheduleOrder(OnSuccessDataload));
                     });
+                    await await placing.Task;
                 } else
                 {
                     await ActuallyScheduleOrder(OnSuccessDataload);
@@ -100,6 +106,10 @@ namespace Hamper.Shared.ViewModelsV2
                 {
                     uiDelegate.OnUnauthorizedSignOut?.Invoke();
                     return;
+                }
+                else
+                {
+                    OnErrorDataLoad("Oops, something went wrong");
                 }
             }
             catch (TaskCanceledException ex)
