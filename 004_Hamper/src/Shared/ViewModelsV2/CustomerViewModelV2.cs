@@ -263,7 +263,7 @@ namespace Hamper.Shared.ViewModelsV2
             Login("fb", loginUIDelgate);
         }
 
-        private async void Login(String loginType, LoginUIDelegate loginUIDelegate)
+        private async void Login(String loginType, LoginUIDelegate loginUIDelegate, Boolean isRetry = false)
         {
             try
             {
@@ -282,11 +282,13 @@ namespace Hamper.Shared.ViewModelsV2
             }
             catch (HamperWebException ex)
             {
-                if (ex.HttpResponse.StatusCode == HttpStatusCode.Unauthorized)
+                // A token the server refuses is dropped and the login tried once more with a new
+                // one; a second refusal is shown as an error.
+                if (ex.HttpResponse.StatusCode == HttpStatusCode.Unauthorized && !isRetry)
                 {
 
                     DataProviderApi.Reset();
-                    Login(loginType, loginUIDelegate);
+                    Login(loginType, loginUIDelegate, true);
                     return;
                 }
 
@@ -349,6 +351,9 @@ namespace Hamper.Shared.ViewModelsV2
                     case HttpStatusCode.Unauthorized:
                         uiDelegate.OnUnauthorizedSignOut?.Invoke();
                         return;
+                    default:
+                        OnErrorDataLoad("Oops, something went wrong");
+                        break;
                 }
             }
             catch (TaskCanceledException)
@@ -402,6 +407,9 @@ namespace Hamper.Shared.ViewModelsV2
                     case HttpStatusCode.Unauthorized:
                         uiDelegate.OnUnauthorizedSignOut?.Invoke();
                         return;
+                    default:
+                        OnErrorDataLoad("Oops, something went wrong");
+                        break;
                 }
             }
             catch (TaskCanceledException)
@@ -453,6 +461,9 @@ namespace Hamper.Shared.ViewModelsV2
                     case HttpStatusCode.Unauthorized:
                         uiDelegate.OnUnauthorizedSignOut?.Invoke();
                         return;
+                    default:
+                        OnErrorDataLoad("Oops, something went wrong");
+                        break;
                 }
             }
             catch (TaskCanceledException)
@@ -543,6 +554,10 @@ namespace Hamper.Shared.ViewModelsV2
                 if (isCustomerVerified)
                 {
                     OnVerifyCodeSuccess();
+                }
+                else
+                {
+                    OnVerifyCodeError("Invalid code. Please try again");
                 }
             }
             catch (FormatException)

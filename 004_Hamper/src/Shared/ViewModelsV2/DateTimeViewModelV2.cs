@@ -45,8 +45,9 @@ namespace Hamper.Shared.ViewModelsV2
             START_TIME = this.metadataViewModel.getOpenTime();
             END_TIME = this.metadataViewModel.getCloseTime();
             // The pickup window replaces the 0.5 default. If the metadata has no window it is 0,
-            // and GenerateTimes would then never stop while the open time is before the slot end.
-            INTERVAL = this.metadataViewModel.getPickupWindow();
+            // and the 0.5 default is used instead, so GenerateTimes always moves on.
+            double pickupWindow = this.metadataViewModel.getPickupWindow();
+            INTERVAL = pickupWindow > 0 ? pickupWindow : 0.5;
 
             DatesToDisplay = new List<DateTime>();
             nextDayTimes = new List<Hours>();
