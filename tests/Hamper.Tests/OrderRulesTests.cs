@@ -113,6 +113,19 @@ namespace Hamper.Tests
         }
 
         [Fact]
+        public async Task WithNoHomeZipTheOfficeMetadataIsUsedAndTheDefaultZipDoesNotReplaceIt()
+        {
+            await server.NewCustomer();
+            var office = new TaskCompletionSource<bool>();
+            // No home zip: the default zip 77003 (fee 5.99) is fetched while the office one (77074, fee 7.99) is.
+            metadata.GetHomeDeliveryMetadata(null, null, null);
+            metadata.GetOfficeDeliveryMetadata("77074", () => office.SetResult(true), (a, b) => office.SetResult(false));
+            Assert.True(await office.Task);
+            await Task.Delay(500);
+            Assert.Equal(7.99m, metadata.getDeliveryFee());
+        }
+
+        [Fact]
         public async Task AnOrderPlacedWithReferralCreditReportsTheServersRefusal()
         {
             await LoadMetadata();

@@ -85,6 +85,10 @@ namespace Hamper.Shared.ViewModelsV2
                 {
                     this.uiDelegate.OnUnauthorizedSignOut?.Invoke();
                 }
+                else if (OnErrorDataLoad != null)
+                {
+                    OnErrorDataLoad("Fetching Delivery Info", "Something went wrong. Please try again later.");
+                }
             }
             catch (TaskCanceledException)
             {
@@ -125,7 +129,7 @@ namespace Hamper.Shared.ViewModelsV2
         }
 
 
-        public void updateSelectedDeliveryAddress()
+        public async void updateSelectedDeliveryAddress()
         {
             // Index 1 means home and 2 means office. Any other value uses home, falls back to
             // office, and then falls back to the default below.
@@ -154,12 +158,11 @@ namespace Hamper.Shared.ViewModelsV2
             // notice this uses 77003.
             try
             {
-                // The call is async void, so it returns before the fetch ends and this catch never
-                // sees fetch errors. When it succeeds it calls this method again with the index
-                // now set to 1. If the fetch fails and OnSuccess calls back with null metadata,
-                // the index-1 branch simply returns, so there is no loop.
-                GetHomeDeliveryMetadata("77003", updateSelectedDeliveryAddress, null);
-                lastUsedAddressIdx = 1;
+                // The default only stands in while nothing is selected: it is not kept as the
+                // home metadata and the index stays, so home or office metadata that arrives
+                // later is selected as usual. A failed fetch leaves the selection null.
+                DeliveryMetadata defaultDeliveryMetadata = await GetDeliveryMetadata("77003", null);
+                selectedDeliveryMetadata = selectedDeliveryMetadata ?? defaultDeliveryMetadata;
             }
             catch (Exception)
             {
