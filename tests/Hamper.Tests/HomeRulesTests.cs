@@ -1,13 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 using BranchXamarinSDK;
 using Hamper.Client.Api;
+using Hamper.CoreV2.Enum;
 using Hamper.Droid;
 using Hamper.Shared.UIHelpers;
 using Hamper.Shared.Utils;
 using Hamper.Shared.ViewModelsV2;
 using Hamper.Web.Models;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace Hamper.Tests
@@ -84,6 +88,42 @@ namespace Hamper.Tests
             Assert.Equal(7.50m, vm.getSubtotal());
             await Open(vm, ids[2]);
             Assert.Equal(5.00m, vm.getSubtotal());
+        }
+
+        [Fact]
+        public async Task AReopenedReceiptKeepsItsOwnSubtotalAndChargedCard()
+        {
+            var (vm, ids) = await Orders((48, null, 0), (48, null, 0));
+            lock (server.Store.Gate)
+            {
+                Order paid = server.Store.Orders.Single(o => o.orderID == ids[0]);
+                paid.hasPaid = true;
+                paid.paymentMethod = JsonConvert.SerializeObject(new HamperStripeCard(true) { brand = "Visa", last4 = 4242 });
+                paid.GarmentInfo.Single().count = 4;
+            }
+            vm.markCurrentOrdersAsDirty();
+            await Done((ok, err) => vm.GetCurrentOrders(ok, err));
+
+            await Open(vm, ids[0]);
+            await Open(vm, ids[1]);
+            Assert.Equal((5.00m, 0), (vm.getSubtotal(), vm.getChargedStripeSource().last4));
+            await Open(vm, ids[0]);
+            Assert.Equal((10.00m, 4242), (vm.getSubtotal(), vm.getChargedStripeSource().last4));
+        }
+
+        [Fact]
+        public async Task AFailedHistoryLoadReportsOnlyTheErrorAndShowsNoOrdersOfTheCustomerSignedOut()
+        {
+            var (vm, ids) = await Orders((48, null, 0));
+            lock (server.Store.Gate) server.Store.Orders.Single(o => o.orderID == ids[0]).statusID = (int)Enums.OrderStatus.CANCELLED;
+            Assert.Null(await Done((ok, err) => vm.GetHistoryOrders(ok, err)));
+            Assert.Single(vm.getHistoryOrders());
+
+            vm.Reset();
+            var reported = new List<string>();
+            await ViewModelV2RulesTests.Answering(HttpStatusCode.InternalServerError, "", () => vm.GetHistoryOrders(() => reported.Add("loaded"), reported.Add));
+            Assert.Equal(new[] { "Oops, something went wrong" }, reported);
+            Assert.Empty(vm.getHistoryOrders());
         }
 
         [Fact]

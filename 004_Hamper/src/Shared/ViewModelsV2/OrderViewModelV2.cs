@@ -28,10 +28,10 @@ namespace Hamper.Shared.ViewModelsV2
         bool _passedOrdersNeedRefresh;
 
         /// <summary>
-        /// Starts at -1 until the first server fetch, then holds the subtotal of the last order
-        /// fetched from the server so a cached reopen can restore it after local garment edits.
+        /// Holds the subtotal of each order fetched from the server, by order ID, so a cached
+        /// reopen can restore it after local garment edits.
         /// </summary>
-        decimal _savedSubtotal = -1; // to store the savedSubtotal; value is from the current order object
+        Dictionary<int, decimal> _savedSubtotals = new Dictionary<int, decimal>(); // to store the savedSubtotal; value is from the current order object
 
         public OrderViewModelV2(ViewModelUIDelegate uiDelegate, CustomerViewModelV2 customerViewModel, MetadataViewModelV2 metadatViewModel) : base(uiDelegate, customerViewModel, metadatViewModel)
         {
@@ -51,6 +51,7 @@ namespace Hamper.Shared.ViewModelsV2
             order = null; // Place holder for fetched or cached data
             _fetchedOrderInfo = null;
             orderGarments = new List<GarmentInfo>();
+            stripeCard = new HamperStripeCard(false);
 
             try
             {
@@ -58,10 +59,15 @@ namespace Hamper.Shared.ViewModelsV2
                 if (_cachedOrderDetails.TryGetValue(orderID, out order))
                 {
                     // On a cache hit the list entry is looked up again and its subtotal restored
-                    // from the saved value, discarding any in-memory add or remove adjustments.
+                    // from the value saved for this order, discarding any in-memory add or remove
+                    // adjustments. A paid order's card is read again from the cached order.
                     _fetchedOrderInfo = isHistoryOrder ? _passedOrders.Find(o => o.orderID == order.orderID)
                                                         : _currentOrders.Find(o => o.orderID == order.orderID);
-                    _fetchedOrderInfo.subTotal = _savedSubtotal;
+                    _fetchedOrderInfo.subTotal = _savedSubtotals[orderID];
+                    if (order.hasPaid)
+                    {
+                        stripeCard = JsonConvert.DeserializeObject<HamperStripeCard>(order.paymentMethod);
+                    }
 
                     // The short delay keeps a cached load asynchronous, so the success callback
                     // never runs before this method has returned to its caller.
@@ -74,7 +80,7 @@ namespace Hamper.Shared.ViewModelsV2
                 order = await DataProviderApi.FetchOrder(orderID);
 
                 // The payment method is only parsed as a card for paid orders; otherwise the card
-                // field is left as it was.
+                // stays the empty one set above.
                 if (order.hasPaid)
                 {
                     stripeCard = JsonConvert.DeserializeObject<HamperStripeCard>(order.paymentMethod);
@@ -102,7 +108,7 @@ namespace Hamper.Shared.ViewModelsV2
 
                 // The subtotal is saved before caching so that later cache hits restore the server
                 // value rather than an edited one.
-                _savedSubtotal = (decimal)_fetchedOrderInfo.subTotal;
+                _savedSubtotals[_fetchedOrderInfo.orderID] = (decimal)_fetchedOrderInfo.subTotal;
                 // Add throws on a duplicate key, which cannot happen here because a cached ID
                 // returns early above.
                 _cachedOrderDetails.Add(_fetchedOrderInfo.orderID, order);
@@ -224,9 +230,6 @@ namespace Hamper.Shared.ViewModelsV2
             {
                 _passedOrders = new List<OrderInfo>();
             }
-            // The success callback runs here even after an error callback, so callers can see both
-            // for one call.
-            OnSucessDataLoad();
         }
 
         async public Task CancelOrder(Action OnSuccessDataLoad, Action<string, string> OnErrorDataLoad)
@@ -355,8 +358,8 @@ namespace Hamper.Shared.ViewModelsV2
         {
             base.Reset();
 
-            // The history list is not nulled here, only flagged for refresh.
             _currentOrders = null; 
+            _passedOrders = null;
             _cachedOrderDetails = new Dictionary<int, Order>();
             _fetchedOrderInfo = null;
 
