@@ -157,12 +157,13 @@ namespace Hamper.Shared.ViewModelsV2
         }
 
         /// <summary>
-        /// A failed load or redeem sets the credit to 0 and calls only the redeem callback, not the
-        /// credits callback.
+        /// A failed load or redeem sets the credit to 0 and has the next GetBranchCredits load it
+        /// again. It calls only the redeem callback, not the credits callback.
         /// </summary>
         public void RewardsRequestError(BranchError error)
         {
             this.setBranchCreditAmount(0);
+            this.didFetchBranchCredits = false;
 
             if(this.onRedeemBranchCreditsCallback != null)
             {
