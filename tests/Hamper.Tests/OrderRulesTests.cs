@@ -113,6 +113,33 @@ namespace Hamper.Tests
         }
 
         [Fact]
+        public async Task WithNoHomeZipTheOfficeMetadataIsUsedAndTheDefaultZipDoesNotReplaceIt()
+        {
+            await server.NewCustomer();
+            var office = new TaskCompletionSource<bool>();
+            // No home zip: the default zip 77003 (fee 5.99) is fetched while the office one (77074, fee 7.99) is.
+            metadata.GetHomeDeliveryMetadata(null, null, null);
+            metadata.GetOfficeDeliveryMetadata("77074", () => office.SetResult(true), (a, b) => office.SetResult(false));
+            Assert.True(await office.Task);
+            await Task.Delay(500);
+            Assert.Equal(7.99m, metadata.getDeliveryFee());
+        }
+
+        [Fact]
+        public async Task AnOrderPlacedWithReferralCreditReportsTheServersRefusal()
+        {
+            await LoadMetadata();
+            GarmentInfo shirt = Garment(1, 2.5);
+            order.addGarmentInOrder(ref shirt);
+            order.setPickupDate(DateTime.Today.AddDays(3));
+            order.setDropoffDate(DateTime.Today.AddDays(1));
+            order.setBranchCreditAmount(3);
+            string reported = null;
+            await order.ScheduleNewOrder(() => reported = "placed", e => reported = e);
+            Assert.Equal("The drop-off must come after the pick-up", reported);
+        }
+
+        [Fact]
         public void GarmentsAreCountedOncePerAddAndRemovedOnlyWhileInTheOrder()
         {
             GarmentInfo shirt = Garment(1, 2.5), sameShirt = Garment(1, 2.5), comforter = Garment(25, 25), leather = Garment(34, 35);
