@@ -118,7 +118,10 @@ namespace Hamper.Tests
                 Assert.Equal("Request Timed Out", Shown(failed, "tv_content"));
                 Assert.DoesNotContain("ProgressDialog", failed);
 
-                phone.Do("tap ok_btn", "tap cancelOrderButton", "tap btnOk");
+                // The order failed to cancel, so it is still listed as it was and can be cancelled.
+                phone.Do("tap ok_btn", "tap closeButton");
+                Assert.EndsWith(" Initiated", Shown(phone.Screen, "orderNoStatus"));
+                phone.Do("item list 0", "tap cancelOrderButton", "tap btnOk");
 
                 Order[] orders = OrdersOf(c);
                 Assert.Equal((0, 8), (orders[0].statusID, orders[1].statusID));

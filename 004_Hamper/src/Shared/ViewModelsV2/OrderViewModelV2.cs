@@ -234,10 +234,11 @@ namespace Hamper.Shared.ViewModelsV2
 
         async public Task CancelOrder(Action OnSuccessDataLoad, Action<string, string> OnErrorDataLoad)
         {            
+            // The status is set locally on both objects before the server call and is put back
+            // if the call fails.
+            int previousStatusID = order.statusID;
             try
             {
-                // The status is set locally on both objects before the server call and is not
-                // reverted if the call fails.
                 order.statusID = (int)Enums.OrderStatus.CANCELLED;
                 _fetchedOrderInfo.statusID = (int)Enums.OrderStatus.CANCELLED;
                 _fetchedOrderInfo.status_str = await DataProviderApi.UpdateOrderStatus(order);
@@ -250,6 +251,7 @@ namespace Hamper.Shared.ViewModelsV2
             }
             catch (HamperWebException ex)
             {                
+                _fetchedOrderInfo.statusID = order.statusID = previousStatusID;
                 // If unauthorized, sign out
                 HttpStatusCode errorCode = ex.HttpResponse.StatusCode;
                 if (errorCode == HttpStatusCode.Unauthorized)
@@ -261,14 +263,17 @@ namespace Hamper.Shared.ViewModelsV2
             }
             catch (TaskCanceledException ex)
             {
+                _fetchedOrderInfo.statusID = order.statusID = previousStatusID;
                 OnErrorDataLoad("Cancel Order Error", "Request Timed Out");
             }
             catch (System.Net.Http.HttpRequestException ex)
             {
+                _fetchedOrderInfo.statusID = order.statusID = previousStatusID;
                 OnErrorDataLoad("Cancel Order Error", "Request Timed Out");
             }
             catch (Exception ex)
             {             
+                _fetchedOrderInfo.statusID = order.statusID = previousStatusID;
                 OnErrorDataLoad("Cancel Order Error", "error fetching current orders\n" + ex.Message);
             }
         }
