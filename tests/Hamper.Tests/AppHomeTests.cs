@@ -39,23 +39,6 @@ namespace Hamper.Tests
 
         static string Shown(string screen, string id) => Regex.Match(screen, id + " \"([^\"]*)\"").Groups[1].Value;
 
-        /// <summary>Acts out the commands with the server out of reach, as with no network.</summary>
-        static void Offline(Phone phone, params string[] lines)
-        {
-            string url = Environment.GetEnvironmentVariable("HAMPER_SERVER_URL");
-            Environment.SetEnvironmentVariable("HAMPER_SERVER_URL", "http://127.0.0.1:1/");
-            DataProviderApi.Configure();
-            try
-            {
-                phone.Do(lines);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("HAMPER_SERVER_URL", url);
-                DataProviderApi.Configure();
-            }
-        }
-
         [Fact]
         public async Task HomeListsCurrentOrdersAndTheEmptyHistory()
         {
@@ -113,7 +96,7 @@ namespace Hamper.Tests
                 // Newest first: the order picked up in two days, then the one due in an hour.
                 phone.Do("item list 0", "tap cancelOrderButton");
                 Assert.Equal("Are you sure you would like to cancel this order?", Shown(phone.Screen, "tvMessage"));
-                Offline(phone, "tap btnOk");
+                ServerFixture.Offline(() => phone.Do("tap btnOk"));
                 string failed = phone.Screen;
                 Assert.Equal("Request Timed Out", Shown(failed, "tv_content"));
                 Assert.DoesNotContain("ProgressDialog", failed);
@@ -283,7 +266,7 @@ namespace Hamper.Tests
                 Assert.DoesNotContain("dialog", phone.Screen);
 
                 phone.Do("type etMessage Please ring twice");
-                Offline(phone, "tap btnSendMessage");
+                ServerFixture.Offline(() => phone.Do("tap btnSendMessage"));
                 Assert.Equal(("Request Timed Out", "Please ring twice"), (Shown(phone.Screen, "tv_content"), Shown(phone.Screen, "etMessage")));
 
                 phone.Do("tap ok_btn", "tap btnSendMessage");

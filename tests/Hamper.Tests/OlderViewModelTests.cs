@@ -84,16 +84,7 @@ namespace Hamper.Tests
             // An edit that fails keeps the saved name: an empty field, or a server that cannot be reached.
             Assert.False(account.UpdateCustomer("", "Leigh", ""));
             Assert.Equal(("Anna Leigh", "Edit Account Failed: Please fill out all required fields"), (account.getCustomerName(), said.Last()));
-            string url = Environment.GetEnvironmentVariable("HAMPER_SERVER_URL");
-            Environment.SetEnvironmentVariable("HAMPER_SERVER_URL", "http://127.0.0.1:1/");
-            try
-            {
-                Assert.False(account.UpdateCustomer("Ann", "Lee", ""));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("HAMPER_SERVER_URL", url);
-            }
+            ServerFixture.Offline(() => Assert.False(account.UpdateCustomer("Ann", "Lee", "")));
             Assert.Equal("Anna Leigh", account.getCustomerName());
             Assert.False(account.IsAddressDifferent("22 Elm St", "4B", "77005"));
             Assert.True(account.IsAddressDifferent("22 Elm St", "4B", "77006"));

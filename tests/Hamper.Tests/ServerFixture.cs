@@ -77,6 +77,23 @@ namespace Hamper.Tests
             return (c, phone);
         }
 
+        /// <summary>Runs <paramref name="act"/> with the server out of reach, as with no network.</summary>
+        public static void Offline(Action act)
+        {
+            string url = Environment.GetEnvironmentVariable("HAMPER_SERVER_URL");
+            Environment.SetEnvironmentVariable("HAMPER_SERVER_URL", "http://127.0.0.1:1/");
+            DataProviderApi.Configure();
+            try
+            {
+                act();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HAMPER_SERVER_URL", url);
+                DataProviderApi.Configure();
+            }
+        }
+
         /// <summary>The status and shown text of a call the server refuses.</summary>
         public static async Task<(HttpStatusCode status, string text)> Refused(Func<Task> call)
         {
