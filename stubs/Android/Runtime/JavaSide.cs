@@ -48,7 +48,7 @@ namespace JavaSide
     {
         /// <summary>Holo themes came with API level 11; the answer is the stand-in phone's (Build.VERSION.SDK_INT).</summary>
         [JavaMember("()Z")]
-        public static bool holoSupported() => (int)Android.OS.Build.VERSION.SdkInt >= 11;
+        public static bool holoSupported() => Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Honeycomb;
     }
 
     /// <summary>io.card.payment.i18n.SupportedLocale&lt;E extends Enum&lt;?&gt;&gt;, erased: a name, and texts by key and region.</summary>
