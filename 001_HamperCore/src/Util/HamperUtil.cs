@@ -9,8 +9,7 @@ namespace Hamper.Core.Util
         /// </summary>
         public static T Deserialize<T>(byte[] token)
         {
-            T array = default(T);
-            return array;
+            return default(T);
         }
     }
 }
