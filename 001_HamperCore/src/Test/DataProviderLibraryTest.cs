@@ -518,10 +518,10 @@ namespace Hamper.Core.Test
 			if (DataProvider.CancelOrder (ref addOrder1, null) != ResponseCode.SUCCESS) {
 				return false;
 			} else {
-				int retrunedId = addOrder1.orderID;
+				int returnedId = addOrder1.orderID;
 				addOrder1 = new Order (0);
 				addOrder1.customerID = addCustomer.customerID;
-				addOrder1.orderID = retrunedId;
+				addOrder1.orderID = returnedId;
 				
 				ResponseCode ret = DataProvider.FetchOrder (ref addOrder1, null);
 				
