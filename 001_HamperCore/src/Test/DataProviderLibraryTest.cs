@@ -862,14 +862,13 @@ namespace Hamper.Core.Test
 			string systemVersion = "1.0.2";
 			string advertisingIdentifier = "1201-5103981-35190835";
 			//hardcoded values for the test
-			HamperDebuggingInfo debuggingInfo = new HamperDebuggingInfo(){
+			return new HamperDebuggingInfo(){
 			 	OS = os,
 				APP_VERSION = appVersion,
 				SYSTEM_VERSION = systemVersion,
 				ADVERTISING_IDENTIFIER = advertisingIdentifier,
 				DPL_VERSION = AppConfig.lib_version
 			};
-			return debuggingInfo;
 		}
 
 		public static bool ValidateDates(DateTime date1 , DateTime date2)
