@@ -804,7 +804,7 @@ namespace Hamper.Core.Test
 			Logger.Instance.Info ("TestSendSupportMessage","DataProviderLibraryTest");
 
 			string message = "hi i love Hamper, you guys are the best!!";
-			// The test customer's own id (it was a fixed 1076, a customer the server need not have).
+			// The test customer's own id.
 			ResponseCode ret = DataProvider.SendSupportMessage(addCustomer.customerID, message);
 			
 			return ret == ResponseCode.SUCCESS;
