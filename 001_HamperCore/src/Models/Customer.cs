@@ -335,9 +335,7 @@ namespace Hamper.Core.Models
             }
             set
             {
-                // The value is cast to nullable so the same ValidateDate overload as lastLogin is
-                // used.
-                FieldValidator.ValidateDate((DateTime?)value);
+                FieldValidator.ValidateDate(value);
                 _createdOn = value;
             }
         }
