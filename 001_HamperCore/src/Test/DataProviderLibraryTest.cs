@@ -518,10 +518,10 @@ namespace Hamper.Core.Test
 			if (DataProvider.CancelOrder (ref addOrder1, null) != ResponseCode.SUCCESS) {
 				return false;
 			} else {
-				int retrunedId = addOrder1.orderID;
+				int returnedId = addOrder1.orderID;
 				addOrder1 = new Order (0);
 				addOrder1.customerID = addCustomer.customerID;
-				addOrder1.orderID = retrunedId;
+				addOrder1.orderID = returnedId;
 				
 				ResponseCode ret = DataProvider.FetchOrder (ref addOrder1, null);
 				
@@ -804,7 +804,7 @@ namespace Hamper.Core.Test
 			Logger.Instance.Info ("TestSendSupportMessage","DataProviderLibraryTest");
 
 			string message = "hi i love Hamper, you guys are the best!!";
-			// The test customer's own id (it was a fixed 1076, a customer the server need not have).
+			// The test customer's own id.
 			ResponseCode ret = DataProvider.SendSupportMessage(addCustomer.customerID, message);
 			
 			return ret == ResponseCode.SUCCESS;
@@ -862,14 +862,13 @@ namespace Hamper.Core.Test
 			string systemVersion = "1.0.2";
 			string advertisingIdentifier = "1201-5103981-35190835";
 			//hardcoded values for the test
-			HamperDebuggingInfo debuggingInfo = new HamperDebuggingInfo(){
+			return new HamperDebuggingInfo(){
 			 	OS = os,
 				APP_VERSION = appVersion,
 				SYSTEM_VERSION = systemVersion,
 				ADVERTISING_IDENTIFIER = advertisingIdentifier,
 				DPL_VERSION = AppConfig.lib_version
 			};
-			return debuggingInfo;
 		}
 
 		public static bool ValidateDates(DateTime date1 , DateTime date2)
