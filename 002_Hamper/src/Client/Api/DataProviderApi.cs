@@ -202,11 +202,6 @@ namespace Hamper.Client.Api
 
                 // Null properties are left out of the body, so the server receives only the fields
                 // the caller filled in.
-                var data2 = JsonConvert.SerializeObject(customer, new JsonSerializerSettings
-                {
-                    NullValueHandling = NullValueHandling.Ignore
-                });
-
                 var postData = new StringContent(JsonConvert.SerializeObject(customer,
                     new JsonSerializerSettings
                     {
@@ -220,8 +215,6 @@ namespace Hamper.Client.Api
                 HttpResponseMessage response = await client.SendAsync(request);
                 if (response.IsSuccessStatusCode)
                 {
-                    var str = await response.Content.ReadAsStringAsync();
-
                     string customerJson = await response.Content.ReadAsStringAsync();
 
                     // The customer returned is the server's copy, a new object and not the
@@ -346,7 +339,6 @@ namespace Hamper.Client.Api
             if (response.IsSuccessStatusCode)
             {
                 // If data is able to get read without exception,it means response got back from the remote server was Http.Ok
-                var str = await response.Content.ReadAsStringAsync();
                 string customerJson = await response.Content.ReadAsStringAsync();
 
                 // The reply is parsed without ignoring nulls, unlike most calls here.
@@ -393,7 +385,6 @@ namespace Hamper.Client.Api
             if (response.IsSuccessStatusCode)
             {
                 // If data is able to get read without exception,it means response got back from the remote server was Http.Ok
-                var str = await response.Content.ReadAsStringAsync();
                 string customerJson = await response.Content.ReadAsStringAsync();
 
                 responseCustomer = JsonConvert.DeserializeObject<Customer>(customerJson);
@@ -610,8 +601,6 @@ namespace Hamper.Client.Api
 
             if (response.IsSuccessStatusCode)
             {
-                string responseJson = response.Content.ReadAsStringAsync().Result;
-
                 // Dates arrive from the server as UTC and are turned into device-local time for
                 // display. A value with an unspecified kind is treated as UTC by ToLocalTime.
                 Order order = JsonConvert.DeserializeObject<Order>(response.Content.ReadAsStringAsync().Result,
@@ -924,7 +913,6 @@ namespace Hamper.Client.Api
 
                 if (response.IsSuccessStatusCode)
                 {
-                    string responseStr = response.Content.ReadAsStringAsync().Result;
                     HamperBox box = JsonConvert.DeserializeObject<HamperBox>(response.Content.ReadAsStringAsync().Result,
                         new JsonSerializerSettings
                         {
@@ -965,8 +953,6 @@ namespace Hamper.Client.Api
 
             if (response.IsSuccessStatusCode)
             {
-                string responseStr = response.Content.ReadAsStringAsync().Result;
-
                 Customer customer = JsonConvert.DeserializeObject<Customer>(response.Content.ReadAsStringAsync().Result,
                     new JsonSerializerSettings
                     {
