@@ -792,13 +792,11 @@ namespace Hamper.Client.Api
             {
                 string promoJson = await response.Content.ReadAsStringAsync();
 
-                Promo c = JsonConvert.DeserializeObject<Promo>(promoJson,
+                return JsonConvert.DeserializeObject<Promo>(promoJson,
                     new JsonSerializerSettings
                     {
                         NullValueHandling = NullValueHandling.Ignore
                     });
-
-                return c;
             }
             else
             {
@@ -913,12 +911,11 @@ namespace Hamper.Client.Api
 
                 if (response.IsSuccessStatusCode)
                 {
-                    HamperBox box = JsonConvert.DeserializeObject<HamperBox>(response.Content.ReadAsStringAsync().Result,
+                    return JsonConvert.DeserializeObject<HamperBox>(response.Content.ReadAsStringAsync().Result,
                         new JsonSerializerSettings
                         {
                             NullValueHandling = NullValueHandling.Ignore
                         });
-                    return box;
                 }
                 else
                 {
@@ -953,12 +950,11 @@ namespace Hamper.Client.Api
 
             if (response.IsSuccessStatusCode)
             {
-                Customer customer = JsonConvert.DeserializeObject<Customer>(response.Content.ReadAsStringAsync().Result,
+                return JsonConvert.DeserializeObject<Customer>(response.Content.ReadAsStringAsync().Result,
                     new JsonSerializerSettings
                     {
                         NullValueHandling = NullValueHandling.Ignore
                     });
-                return customer;
             }
             else
             {
