@@ -503,10 +503,10 @@ namespace Hamper.Client.Api
         /*
         * Delete
         */
-        public static async Task<bool> DeleteCustomer(Customer c)
+        public static async Task<bool> DeleteCustomer(Customer customer)
         {
             // Sent without a Bearer header. Null fields on the customer are omitted from the body.
-            var postData = new StringContent(JsonConvert.SerializeObject(c,
+            var postData = new StringContent(JsonConvert.SerializeObject(customer,
                 new JsonSerializerSettings
                 {
                     NullValueHandling = NullValueHandling.Ignore
