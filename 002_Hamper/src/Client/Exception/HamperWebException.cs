@@ -19,7 +19,7 @@ namespace Hamper.Client.Exception
         /// Get the HttpResponseMessage that caused the failure
         /// </summary>
         /// <returns>HttpResponseMessage responsible for the exception failure</returns>
-        public HttpResponseMessage get_HttpResponse()
+        public HttpResponseMessage GetHttpResponse()
         {
             // Returns the field as it stands, null included.
             return this.HttpResponse;
