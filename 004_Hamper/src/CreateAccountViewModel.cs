@@ -94,17 +94,17 @@ namespace Hamper
 
 			// The customer is passed by ref, so the provider may replace it, for example with the
 			// ID it assigns.
-			ResponseCode response_1 = DataProvider.AddCustomer (ref customer, null);
+			ResponseCode addResponse = DataProvider.AddCustomer (ref customer, null);
 
-			if (response_1 == ResponseCode.CUSTOMER_EXISTS) 
+			if (addResponse == ResponseCode.CUSTOMER_EXISTS) 
 			{
 				this.uiDelegate.ShowErrorDialogAction("Create Account Failed", "Customer with that e-mail address already exists");
 			} 
-			else if (response_1 == ResponseCode.UNKNOWN) 
+			else if (addResponse == ResponseCode.UNKNOWN) 
 			{
 				this.uiDelegate.ShowErrorDialogAction("Create Account Failed", "Unknown Error");
 			}
-			else if (response_1 == ResponseCode.SUCCESS) 
+			else if (addResponse == ResponseCode.SUCCESS) 
 			{
 				this.uiDelegate.ShowSuccessDialogAction();
 				return true;

@@ -56,17 +56,17 @@ namespace Hamper
 				return false;
 			}
 
-			ResponseCode response_1 = DataProvider.ResetPasswordSendCode (ref verify_customer, null);
+			ResponseCode sendResponse = DataProvider.ResetPasswordSendCode (ref verify_customer, null);
 
-			if(response_1 == ResponseCode.CUSTOMER_NOT_FOUND)
+			if(sendResponse == ResponseCode.CUSTOMER_NOT_FOUND)
 			{
 				this.uiDelegate.ShowErrorDialogAction("Account Verification", "Customer not found");
 			}
-			else if (response_1 == ResponseCode.UNKNOWN) 
+			else if (sendResponse == ResponseCode.UNKNOWN) 
 			{
 				this.uiDelegate.ShowErrorDialogAction("Account Verification", "Unknown Error");
 			}
-			else if(response_1 == ResponseCode.SUCCESS)
+			else if(sendResponse == ResponseCode.SUCCESS)
 			{
 				return true;
 			}
@@ -118,21 +118,21 @@ namespace Hamper
 				return false;
 			}
 
-			ResponseCode response_1 = DataProvider.ResetPasswordVerifyCode (ref verify_customer, null);
+			ResponseCode verifyResponse = DataProvider.ResetPasswordVerifyCode (ref verify_customer, null);
 
-			if(response_1 == ResponseCode.CUSTOMER_NOT_FOUND)
+			if(verifyResponse == ResponseCode.CUSTOMER_NOT_FOUND)
 			{
 				this.uiDelegate.ShowErrorDialogAction("Account Verification", "Invalid verification code. Please try again");
 			}
-			else if(response_1 == ResponseCode.EXPIRED_VALIDATION_CODE)
+			else if(verifyResponse == ResponseCode.EXPIRED_VALIDATION_CODE)
 			{
 				this.uiDelegate.ShowErrorDialogAction("Account Verification", "Code Expired. Please try again");
 			}
-			else if(response_1 == ResponseCode.INVALID_VALIDATION_CODE)
+			else if(verifyResponse == ResponseCode.INVALID_VALIDATION_CODE)
 			{
 				this.uiDelegate.ShowErrorDialogAction("Account Verification", "Invalid verification code. Please try again");
 			}
-			else if(response_1 == ResponseCode.SUCCESS)
+			else if(verifyResponse == ResponseCode.SUCCESS)
 			{
 				return true;
 			}
