@@ -21,7 +21,7 @@ namespace Hamper
 		public bool IsPaymentSuccessfull { get; set; }
 
 
-		public CustomerViewModel ccvm        = ServiceContainer.Resolve<CustomerViewModel>();
+		public CustomerViewModel customerViewModel = ServiceContainer.Resolve<CustomerViewModel>();
 		bool hasFetched = false;
 
 		private double fee;
@@ -34,7 +34,7 @@ namespace Hamper
 		public PlaceOrderViewModel (Hamper.Shared.UIHelpers.ViewModelUIDelegate uiDelegate) 
 			: base(uiDelegate)
 		{
-			order.customerID = ccvm.getCustomerID ();
+			order.customerID = customerViewModel.getCustomerID ();
 
 			hasFetched = false;
 		}

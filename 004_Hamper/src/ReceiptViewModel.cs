@@ -7,7 +7,7 @@ namespace Hamper
 {
 	public class ReceiptViewModel: OrderViewModel
 	{
-		public CustomerViewModel ccvm    = ServiceContainer.Resolve<CustomerViewModel>();
+		public CustomerViewModel customerViewModel = ServiceContainer.Resolve<CustomerViewModel>();
 
 		//constructor
 		public ReceiptViewModel()
