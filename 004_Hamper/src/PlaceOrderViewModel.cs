@@ -183,7 +183,7 @@ namespace Hamper
 		/// <summary>
 		/// The same as repopulateGarmentList, but it matches by garment name instead of id.
 		/// </summary>
-		public void repopulateGarmentList1()
+		public void repopulateGarmentListByName()
 		{
 			List<Garment> thisGarmentList = ServiceContainer.Resolve<MetadataViewModel> ().GetGarmentPrices ();
 
