@@ -8,7 +8,7 @@ namespace Hamper.Shared.UIHelpers
         /// Turns an order status into the label shown to customers; statuses not listed give an
         /// empty string.
         /// </summary>
-        public static string ResponseCode(OrderStatus status)
+        public static string FromStatus(OrderStatus status)
         {
             switch (status)
             {
