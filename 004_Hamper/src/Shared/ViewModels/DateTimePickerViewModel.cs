@@ -185,7 +185,7 @@ namespace Hamper.Shared.ViewModels
         }
         #endregion
         #region Check and Set Properties
-        public void AddressAreSelected()
+        public void DatesAreSelected()
         {
             // Returns after the first missing date, so at most one error dialog is shown.
             if (!isPickUpDateSelected)
