@@ -441,7 +441,7 @@ namespace Hamper.Shared.ViewModelsV2
 
                     // The passed object may be the list entry itself; incrementing it again would
                     // count the item twice.
-                    if ((object)g != (object)garment)
+                    if (g != garment)
                     {
                         garment.count = garment.count + 1;
                     }
@@ -522,7 +522,7 @@ namespace Hamper.Shared.ViewModelsV2
                     {
                         g.count = g.count - 1;
 
-                        if ((object)g != (object)garment)
+                        if (g != garment)
                         {
                             garment.count = garment.count - 1;
                         }

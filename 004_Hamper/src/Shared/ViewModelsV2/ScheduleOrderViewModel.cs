@@ -212,7 +212,7 @@ namespace Hamper.Shared.ViewModelsV2
 
         public void setBranchCreditAmount(int branchCreditAmount)
         {
-            order.branchCredit = (decimal)branchCreditAmount;
+            order.branchCredit = branchCreditAmount;
         }
 
         public void removeAppliedPromo()
