@@ -566,7 +566,6 @@ namespace Hamper.Shared.ViewModelsV2
             }
             catch (HamperWebException ex)
             {
-                var status = ex.HttpResponse.StatusCode;
                 OnVerifyCodeError(ex.HttpResponse.Content.ReadAsStringAsync().Result.Replace("\"", ""));
             }
             catch (TaskCanceledException)
@@ -631,7 +630,6 @@ namespace Hamper.Shared.ViewModelsV2
             }
             catch (HamperWebException ex)
             {
-                var status = ex.HttpResponse.StatusCode;
                 uiDelegate.ShowErrorDialogAction?.Invoke(ex.HttpResponse.Content.ReadAsStringAsync().Result.Replace("\"", ""), null);
             }
             catch (TaskCanceledException)
@@ -686,7 +684,6 @@ namespace Hamper.Shared.ViewModelsV2
             }
             catch (HamperWebException ex)
             {
-                var status = ex.HttpResponse.StatusCode;
                 OnDataLoadError(ex.HttpResponse.Content.ReadAsStringAsync().Result.Replace("\"", ""));
             }
             catch (TaskCanceledException)
@@ -774,7 +771,6 @@ namespace Hamper.Shared.ViewModelsV2
             }
             catch (HamperWebException ex)
             {
-                var status = ex.HttpResponse.StatusCode;
                 OnDataLoadError(ex.HttpResponse.Content.ReadAsStringAsync().Result.Replace("\"", ""));
             }
             catch (TaskCanceledException)
@@ -805,7 +801,6 @@ namespace Hamper.Shared.ViewModelsV2
             }
             catch (HamperWebException ex)
             {
-                var status = ex.HttpResponse.StatusCode;
                 OnDataLoadError(ex.HttpResponse.Content.ReadAsStringAsync().Result.Replace("\"", ""));
             }
             catch (TaskCanceledException)
