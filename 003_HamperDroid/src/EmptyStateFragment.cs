@@ -16,17 +16,17 @@ namespace Hamper.Droid
     public class EmptyStateFragment : Fragment
     {
         TextView tvEmptyState, tvTapHere;
-        int addressIndex;
+        int orderListType;
 
         /// <summary>
         /// This is an instance method, so it needs an existing fragment; the returned fragment, not
         /// this one, carries the arguments.
         /// </summary>
-        public Fragment newInstance(int orderPosition)
+        public Fragment newInstance(int orderListType)
         {
             var fragment = new EmptyStateFragment();
             var args = new Bundle();
-            args.PutInt("index", orderPosition);
+            args.PutInt("index", orderListType);
             fragment.Arguments = args;
             return fragment;
         }
@@ -36,7 +36,7 @@ namespace Hamper.Droid
             base.OnCreate(savedInstanceState);
             // Arguments must be set, as newInstance does, or this line throws. A missing "index"
             // key reads as 0.
-            addressIndex = Arguments.GetInt("index");
+            orderListType = Arguments.GetInt("index");
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -45,7 +45,7 @@ namespace Hamper.Droid
             tvEmptyState = view.FindViewById<TextView>(Resource.Id.tvEmptyCurrentOrder);
             tvTapHere = view.FindViewById<TextView>(Resource.Id.tvTapHere);
 
-            if (addressIndex == 0)
+            if (orderListType == 0)
                 tvEmptyState.Text = "You have no\ncurrent orders.";
             else
                 tvEmptyState.Text = "You have no\nprevious orders.";
