@@ -34,17 +34,17 @@ namespace Hamper.Droid
         {
         }
 
-        public ErrorDialogFragment(string t, string m)
+        public ErrorDialogFragment(string title, string message)
         {
-            title = t;
-            message = m;
+            this.title = title;
+            this.message = message;
         }
 
-        public ErrorDialogFragment(string t, string m, bool show)
+        public ErrorDialogFragment(string title, string message, bool show2BtnFrame)
         {
-            title = t;
-            message = m;
-            show2BtnFrame = show;
+            this.title = title;
+            this.message = message;
+            this.show2BtnFrame = show2BtnFrame;
         }
 
         public override void OnCreate(Bundle savedInstanceState)

@@ -39,9 +39,9 @@ namespace Hamper.Droid
 			readonly string[] _questions;
 			readonly string[] _answers;
 
-			public FAQListAdapter (Activity c)
+			public FAQListAdapter (Activity activity)
 			{
-				_activity = c;
+				_activity = activity;
 				_questions = _activity.Resources.GetStringArray (Resource.Array.FrequentlyAskedQuestions);
 				_answers = _activity.Resources.GetStringArray (Resource.Array.FrequentlyAskedQuestionsAnswers);
 			}

@@ -33,12 +33,12 @@ namespace Hamper.Droid
             private Activity _activity;
             private string _dropOffText, _pickUpText;
 
-            public OrderListAdapter(Activity a, List<OrderInfo> orderList, string d, string p, OrderListType orderListType)
+            public OrderListAdapter(Activity activity, List<OrderInfo> orderList, string dropOffText, string pickUpText, OrderListType orderListType)
             {
-                _activity = a;
+                _activity = activity;
                 this.orderList = orderList;
-                _dropOffText = d;
-                _pickUpText = p;
+                _dropOffText = dropOffText;
+                _pickUpText = pickUpText;
                 this.orderListType = orderListType;
             }
 

@@ -472,11 +472,11 @@ namespace Hamper.Droid
             private readonly List<GarmentInfo> _garments;
             private readonly List<Receipt> _receipt;
 
-            public ReceiptGarmentListAdapter(Activity a, List<GarmentInfo> g, List<Receipt> r)
+            public ReceiptGarmentListAdapter(Activity activity, List<GarmentInfo> garments, List<Receipt> receipt)
             {
-                _activity = a;
-                _garments = g;
-                _receipt = r;
+                _activity = activity;
+                _garments = garments;
+                _receipt = receipt;
             }
 
             public override long GetItemId(int position)
