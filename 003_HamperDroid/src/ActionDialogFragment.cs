@@ -131,12 +131,12 @@ namespace Hamper.Droid
                     // replaced below.
                     convertView = activity.LayoutInflater.Inflate(Resource.Layout.list_dialog_action, null);
                 }
-                string actionBtn = data[position];
+                string action = data[position];
                 Button actionButton = convertView.FindViewById<Button>(Resource.Id.listBtnAction);
-                actionButton.Text = actionBtn;
+                actionButton.Text = action;
                 // A new listener per bind carries this row's action text, so a recycled button
                 // never reports the action of its previous row.
-                var buttonClickListener = new ActionDialogFragment.ActionListAdapter.ButtonClickListener(actionBtn);
+                var buttonClickListener = new ActionDialogFragment.ActionListAdapter.ButtonClickListener(action);
                 buttonClickListener.ActionSelected += ActionSelectedClicked;
                 buttonClickListener.CancelDialog += CancelDialogClicked;
                 actionButton.SetOnClickListener(buttonClickListener);

@@ -261,15 +261,15 @@ namespace Hamper.Droid
                     convertView = activity.LayoutInflater.Inflate(Resource.Layout.delivery_address_display, null);
                 }
 
-                var Delivery_data = data[position];
-                var data_field = convertView.FindViewById<Button>(Resource.Id.adr_display_Button);
-                data_field.Text = Delivery_data.address;
+                var deliveryAddress = data[position];
+                var addressButton = convertView.FindViewById<Button>(Resource.Id.adr_display_Button);
+                addressButton.Text = deliveryAddress.address;
 
-                var ListvieclickList = new ButtonClickListener(Delivery_data);
-                ListvieclickList.EditCard += EditCardClicked;
-                ListvieclickList.DisplayCard += DisplayCardClicked;
-                ListvieclickList.CloseDialog += CloseDialogClicked;
-                data_field.SetOnClickListener(ListvieclickList);
+                var clickListener = new ButtonClickListener(deliveryAddress);
+                clickListener.EditCard += EditCardClicked;
+                clickListener.DisplayCard += DisplayCardClicked;
+                clickListener.CloseDialog += CloseDialogClicked;
+                addressButton.SetOnClickListener(clickListener);
 
                 return convertView;
             }
