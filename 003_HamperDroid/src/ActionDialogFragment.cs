@@ -74,7 +74,7 @@ namespace Hamper.Droid
                 tvTitle = view.FindViewById<TextView>(Resource.Id.tvTitle);
                 tvSubtitle = view.FindViewById<TextView>(Resource.Id.tvSubtitle);
                 // On API 19 and below the layout gets a plain white background in code.
-                if ((int)Android.OS.Build.VERSION.SdkInt <= 19)
+                if (Android.OS.Build.VERSION.SdkInt <= BuildVersionCodes.Kitkat)
                 {
                     mainLayout.Background = new ColorDrawable(Android.Graphics.Color.White);
                 }

@@ -71,7 +71,7 @@ namespace Hamper.Droid
                 twoButtonLayout = view.FindViewById<LinearLayout>(Resource.Id.layout_two_btn);
                 mainLayout = view.FindViewById<LinearLayout>(Resource.Id.main_layout);
 
-                if ((int)Build.VERSION.SdkInt <= 19)
+                if (Build.VERSION.SdkInt <= BuildVersionCodes.Kitkat)
                 {
                     mainLayout.Background = new ColorDrawable(Color.White);
                 }

@@ -56,7 +56,7 @@ namespace Hamper.Droid
 
                 // On API 19 and lower the layout gets an opaque white background, since the window
                 // background is made transparent below.
-                if ((int)Build.VERSION.SdkInt <= 19)
+                if (Build.VERSION.SdkInt <= BuildVersionCodes.Kitkat)
                 {
                     mainLayout.Background = new ColorDrawable(Color.White);
                 }

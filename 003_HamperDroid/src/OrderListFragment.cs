@@ -214,7 +214,7 @@ namespace Hamper.Droid
         {
             // From API 21 the drawable is loaded with the current theme; older versions use the
             // overload without a theme.
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 progressDialog.SetIndeterminateDrawable(Resources.GetDrawable(Resource.Drawable.progressBarSpinning, Context.Theme));
             }
