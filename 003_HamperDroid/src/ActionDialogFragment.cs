@@ -57,8 +57,7 @@ namespace Hamper.Droid
         /// </summary>
         public BaseDialogFragment NewInstance()
         {
-            var frag = new ActionDialogFragment(title, subtitle, buttonText, actions);
-            return frag;
+            return new ActionDialogFragment(title, subtitle, buttonText, actions);
         }
 
         public override Dialog OnCreateDialog(Bundle savedInstanceState)

@@ -80,8 +80,7 @@ namespace Hamper.Droid
 			fragment.ActionSelectedClicked += async delegate(object sender, string e) {
 				await ActionSelected (sender, e);
 			};
-			var fm = FragmentManager.BeginTransaction ();
-			fragment.Show (fm, "ActionDialog");
+			fragment.Show (FragmentManager.BeginTransaction (), "ActionDialog");
 		}
 
 		async Task ActionSelected(object sender, string e) {

@@ -164,10 +164,9 @@ namespace Hamper.Droid
         /// </summary>
         private void RenderPopulatedDataState(OrderListType orderListType)
         {
-            // The enum values are compared as ints. CURRENT_ORDERS takes the current list, and any
-            // other value takes the history list.
+            // CURRENT_ORDERS takes the current list, and any other value takes the history list.
             OrderListFragment fragment = new OrderListFragment(
-                (int)orderListType == (int)OrderListType.CURRENT_ORDERS
+                orderListType == OrderListType.CURRENT_ORDERS
                 ? vmController.orderViewModel.getCurrentOrders()
                 : vmController.orderViewModel.getHistoryOrders()
             );
@@ -192,7 +191,7 @@ namespace Hamper.Droid
 
             // An empty list for either type, or an unrecognised type, falls through to the empty
             // state.
-            if ((int)currentOrderListRendered == (int)OrderListType.CURRENT_ORDERS
+            if (currentOrderListRendered == OrderListType.CURRENT_ORDERS
                 && vmController.orderViewModel.getCurrentOrders().Count > 0)
             {
                 RenderPopulatedDataState(currentOrderListRendered);

@@ -139,14 +139,14 @@ namespace Hamper.Droid
 
             // The pager arrows and the size button are disabled and dimmed to 0.4 alpha while a
             // receipt is shown over the list.
-            var ImgBackClickOrder = Activity.FindViewById<Button>(Resource.Id.ImgBackClickOrder); ImgBackClickOrder.Enabled = false;
-            var ImgForwardClickOrder = Activity.FindViewById<Button>(Resource.Id.ImgForwardClickOrder); ImgForwardClickOrder.Enabled = false;
-            var BtnMoreSizeClickOrder = Activity.FindViewById<Button>(Resource.Id.BtnMoreSizeClickOrder); BtnMoreSizeClickOrder.Enabled = false;
+            Activity.FindViewById<Button>(Resource.Id.ImgBackClickOrder).Enabled = false;
+            Activity.FindViewById<Button>(Resource.Id.ImgForwardClickOrder).Enabled = false;
+            Activity.FindViewById<Button>(Resource.Id.BtnMoreSizeClickOrder).Enabled = false;
 
 
-            var ImgBackCustom = Activity.FindViewById<Button>(Resource.Id.ImgBackClickOrder); ImgBackCustom.Alpha = 0.4f;
-            var ImgForwardCustom = Activity.FindViewById<Button>(Resource.Id.ImgForwardClickOrder); ImgForwardCustom.Alpha = 0.4f;
-            var IndicatorLayoutCustom = Activity.FindViewById<LinearLayout>(Resource.Id.IndicatorLayoutCustom); IndicatorLayoutCustom.Alpha = 0.4f;
+            Activity.FindViewById<Button>(Resource.Id.ImgBackClickOrder).Alpha = 0.4f;
+            Activity.FindViewById<Button>(Resource.Id.ImgForwardClickOrder).Alpha = 0.4f;
+            Activity.FindViewById<LinearLayout>(Resource.Id.IndicatorLayoutCustom).Alpha = 0.4f;
 
 
             ReceiptFragment receiptFragment = new ReceiptFragment(orderList[position], orderListType);
