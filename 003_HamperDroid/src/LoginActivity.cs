@@ -78,11 +78,11 @@ namespace Hamper.Droid
             etLast.TextChanged += EditTextChanged;
             etSignUpEmail.TextChanged += EditTextChanged;
 
-            var v = this.Intent.Extras;
-            if (v != null)
+            var extras = this.Intent.Extras;
+            if (extras != null)
             {
                 // A missing "signup" extra gives false, which means login mode.
-                isSignUpPushed = v.GetBoolean("signup");
+                isSignUpPushed = extras.GetBoolean("signup");
             }
 
             // The callback manager has to exist before the button registers with it.
@@ -132,7 +132,7 @@ namespace Hamper.Droid
             }
             else
             {
-                etLoginEmail.Text = email == null ? "" : email.ToString();
+                etLoginEmail.Text = email == null ? "" : email;
             }
         }
 
