@@ -57,8 +57,7 @@ namespace Hamper.Droid
         /// </summary>
         public BaseDialogFragment NewInstance()
         {
-            var frag = new ActionDialogFragment(title, subtitle, buttonText, actions);
-            return frag;
+            return new ActionDialogFragment(title, subtitle, buttonText, actions);
         }
 
         public override Dialog OnCreateDialog(Bundle savedInstanceState)
@@ -74,7 +73,7 @@ namespace Hamper.Droid
                 tvTitle = view.FindViewById<TextView>(Resource.Id.tvTitle);
                 tvSubtitle = view.FindViewById<TextView>(Resource.Id.tvSubtitle);
                 // On API 19 and below the layout gets a plain white background in code.
-                if ((int)Android.OS.Build.VERSION.SdkInt <= 19)
+                if (Android.OS.Build.VERSION.SdkInt <= BuildVersionCodes.Kitkat)
                 {
                     mainLayout.Background = new ColorDrawable(Android.Graphics.Color.White);
                 }
@@ -131,12 +130,12 @@ namespace Hamper.Droid
                     // replaced below.
                     convertView = activity.LayoutInflater.Inflate(Resource.Layout.list_dialog_action, null);
                 }
-                string actionBtn = data[position];
+                string action = data[position];
                 Button actionButton = convertView.FindViewById<Button>(Resource.Id.listBtnAction);
-                actionButton.Text = actionBtn;
+                actionButton.Text = action;
                 // A new listener per bind carries this row's action text, so a recycled button
                 // never reports the action of its previous row.
-                var buttonClickListener = new ActionDialogFragment.ActionListAdapter.ButtonClickListener(actionBtn);
+                var buttonClickListener = new ActionDialogFragment.ActionListAdapter.ButtonClickListener(action);
                 buttonClickListener.ActionSelected += ActionSelectedClicked;
                 buttonClickListener.CancelDialog += CancelDialogClicked;
                 actionButton.SetOnClickListener(buttonClickListener);

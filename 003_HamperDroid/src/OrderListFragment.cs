@@ -33,12 +33,12 @@ namespace Hamper.Droid
             private Activity _activity;
             private string _dropOffText, _pickUpText;
 
-            public OrderListAdapter(Activity a, List<OrderInfo> orderList, string d, string p, OrderListType orderListType)
+            public OrderListAdapter(Activity activity, List<OrderInfo> orderList, string dropOffText, string pickUpText, OrderListType orderListType)
             {
-                _activity = a;
+                _activity = activity;
                 this.orderList = orderList;
-                _dropOffText = d;
-                _pickUpText = p;
+                _dropOffText = dropOffText;
+                _pickUpText = pickUpText;
                 this.orderListType = orderListType;
             }
 
@@ -139,14 +139,14 @@ namespace Hamper.Droid
 
             // The pager arrows and the size button are disabled and dimmed to 0.4 alpha while a
             // receipt is shown over the list.
-            var ImgBackClickOrder = Activity.FindViewById<Button>(Resource.Id.ImgBackClickOrder); ImgBackClickOrder.Enabled = false;
-            var ImgForwardClickOrder = Activity.FindViewById<Button>(Resource.Id.ImgForwardClickOrder); ImgForwardClickOrder.Enabled = false;
-            var BtnMoreSizeClickOrder = Activity.FindViewById<Button>(Resource.Id.BtnMoreSizeClickOrder); BtnMoreSizeClickOrder.Enabled = false;
+            Activity.FindViewById<Button>(Resource.Id.ImgBackClickOrder).Enabled = false;
+            Activity.FindViewById<Button>(Resource.Id.ImgForwardClickOrder).Enabled = false;
+            Activity.FindViewById<Button>(Resource.Id.BtnMoreSizeClickOrder).Enabled = false;
 
 
-            var ImgBackCustom = Activity.FindViewById<Button>(Resource.Id.ImgBackClickOrder); ImgBackCustom.Alpha = 0.4f;
-            var ImgForwardCustom = Activity.FindViewById<Button>(Resource.Id.ImgForwardClickOrder); ImgForwardCustom.Alpha = 0.4f;
-            var IndicatorLayoutCustom = Activity.FindViewById<LinearLayout>(Resource.Id.IndicatorLayoutCustom); IndicatorLayoutCustom.Alpha = 0.4f;
+            Activity.FindViewById<Button>(Resource.Id.ImgBackClickOrder).Alpha = 0.4f;
+            Activity.FindViewById<Button>(Resource.Id.ImgForwardClickOrder).Alpha = 0.4f;
+            Activity.FindViewById<LinearLayout>(Resource.Id.IndicatorLayoutCustom).Alpha = 0.4f;
 
 
             ReceiptFragment receiptFragment = new ReceiptFragment(orderList[position], orderListType);
@@ -214,7 +214,7 @@ namespace Hamper.Droid
         {
             // From API 21 the drawable is loaded with the current theme; older versions use the
             // overload without a theme.
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 progressDialog.SetIndeterminateDrawable(Resources.GetDrawable(Resource.Drawable.progressBarSpinning, Context.Theme));
             }
